@@ -1,0 +1,7 @@
+using UnityEngine;
+using System.Security.Permissions;
+
+public interface IAvatarPart
+{
+    void OnAssetsLoaded();
+}

@@ -1,0 +1,9 @@
+namespace Oculus.Platform
+{
+    public interface IMicrophone
+    {
+        void Start();
+        void Stop();
+        float[] Update();
+    }
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+using UnityEngine.AI;
+
+/// <summary>
+/// Empty component kept as a scene marker.
+/// </summary>
+public class OnHeavyhit : MonoBehaviour {
+
+}

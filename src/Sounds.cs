@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class Sounds : MonoBehaviour {
+
+    private void Steps()
+    {
+
+    }
+}
