@@ -14,7 +14,7 @@ public class APIClient : MonoBehaviour
 {
     public static APIClient Instance = null;
 
-    protected static readonly string URI = "http://203.0.113.10:3000";
+    protected static readonly string URI = Environment.GetEnvironmentVariable("API_URI") ?? "http://203.0.113.10:3000";
     protected static List<APIMission> Missions = null;
     
     public void Start()

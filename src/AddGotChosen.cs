@@ -61,7 +61,7 @@ public class AddGotChosen : MonoBehaviour {
                         GameObject.Instantiate(ADDS[i], transform.GetChild(i));
                     }
                 }
-                else if (refWeapon.Type == WeaponsType.PISTOL )
+                else if (refWeapon.Type == WeaponsType.GUN )
                 {
                     if (temp.GetADDObject() != ADDSOBJECT.SMG_MAG && temp.GetADDObject() != ADDSOBJECT.AR_MAG)
                     {

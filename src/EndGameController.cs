@@ -42,7 +42,7 @@ public class EndGameController : MonoBehaviour
 
     public void SendScore()
     {
-        APIClient.PostScore(MissionsController.GetCurrentMissionIndex(), GlobalController.Score, (scores, Rank) => {
+        APIClient.PostScore(MissionsManager.activeMission, GlobalController.Score, (scores, Rank) => {
             SetScoreLines(scores, Rank);
         }, (error) => {
             Debug.Log(error);

@@ -23,6 +23,8 @@ public class EndLevelButtons : MonoBehaviour {
 
     public void RestartLevel()
     {
-
+        GlobalController.ResetScore();
+        SceneManager.LoadScene("Monde1");
+        SceneManager.LoadScene("Monde1_Background", LoadSceneMode.Additive);
     }
 }

@@ -21,6 +21,7 @@ public class GameOverCanvas : MonoBehaviour
     // Update is called once per frame
     void Update()
     {
+        if (refDeath.triggerDeath && !refGameOver.activeSelf) { ShowGameOver(); }
     }
 
     /// <summary>

@@ -133,7 +133,6 @@ public class PCButtonsScript : MonoBehaviour
         SceneManager.LoadScene("Monde1");
         SceneManager.LoadScene("Monde1_Background", LoadSceneMode.Additive);
         MissionsManager.activeMission = _numberMission;
-        MissionsController.SetCurrentMissionIndex(_numberMission);
     }
         
     public void NextSong()
@@ -181,7 +180,7 @@ public class PCButtonsScript : MonoBehaviour
 
         // Both callbacks clear the columns before writing, so repeated opens don't append to old
         // rows.
-        APIClient.GetScoresForMission(MissionsController.GetCurrentMissionIndex(), (apiscores) =>
+        APIClient.GetScoresForMission(MissionsManager.activeMission, (apiscores) =>
         {
             ranks.GetComponent<Text>().text = string.Empty;
             names.GetComponent<Text>().text = string.Empty;
@@ -489,6 +488,7 @@ public class PCButtonsScript : MonoBehaviour
 
     public void BackToMenu()
     {
+        InitGroups();
     }
 
     public void BackFromWeaponSelection()

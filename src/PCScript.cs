@@ -19,7 +19,7 @@ public class PCScript : MonoBehaviour {
 
     // Update is called once per frame
     void Update () {
-		
+		IconRotation();
 	}
 
     /// <summary>

@@ -82,7 +82,7 @@ public class ShowWeaponInfos : MonoBehaviour {
             // the previous text.
             FireRate.text = "FIRERATE : " + tmp.FireRate;
 
-            if (tmp.ShootingMode == FireWeapons.ShootingType.Automatic)
+            if (tmp.ShootingMode == FireWeapons.ShootingType.Autofire)
                 ShotType.text = "SHOT TYPE : Auto";
             else if (tmp.ShootingMode == FireWeapons.ShootingType.TriggerOneByOne)
                 ShotType.text = "SHOT TYPE : Single";

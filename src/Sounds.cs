@@ -4,6 +4,6 @@ public class Sounds : MonoBehaviour {
 
     private void Steps()
     {
-
+        GetComponent<AudioSource>().Play();
     }
 }
