@@ -170,6 +170,7 @@ public class CheckpointPath : MonoBehaviour
 
               // Gives the boss fight more time before the level may end.
               NewLevelTimer.SetMaxTime(10.0f);
+              NewLevelTimer.ResetTime();
           }
        } 
     }

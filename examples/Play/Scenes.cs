@@ -189,9 +189,9 @@ public static class Scenes
     static GameObject Upgrade(string name, ADDSTYPE type, ADDSOBJECT obj, float stat)
     {
         GameObject go = Make(name);
-        Make("TakePos", go.transform);
+        GameObject takePos = Make("TakePos", go.transform);
         Add<SphereCollider>(go).isTrigger = true;
-        Add<WeaponsUpgrades>(go).Set("mType", type).Set("mObj", obj).Set("stat", stat);
+        Add<WeaponsUpgrades>(go).Set("mType", type).Set("mObj", obj).Set("stat", stat).Set("takePos", takePos.transform);
         return go;
     }
 
@@ -274,8 +274,9 @@ public static class Scenes
     static GameObject HeavyBot(Prefabs p)
     {
         GameObject go = Make("HeavyBot", null, default, Enemy);
-        GameObject top = Make("Top", go.transform, new Vector3(0, 2.5f, 0));
-        GameObject muzzle = Make("Muzzle", top.transform, new Vector3(0, 0, 1));
+        GameObject top = Make("Top", go.transform, new Vector3(0, 1.2f, 0));
+        GameObject muzzle = Make("Muzzle", top.transform, new Vector3(0, 1, 0));
+        muzzle.transform.localRotation = Quaternion.Euler(-90, 0, 0);
         GameObject core = Make("Core", go.transform, new Vector3(0, 1.5f, 0), Enemy);
         Add<BoxCollider>(core).size = new Vector3(1, 1, 1);
         GameObject leg = Make("Leg", go.transform, new Vector3(0, 0.5f, 0), Enemy);
@@ -363,7 +364,8 @@ public static class Scenes
     {
         var rig = new Rig { Root = Make("OVRPlayer&Racks(NEW)") };
         Add<AudioSource>(rig.Root);
-        rig.TrackingSpace = Make("TrackingSpace", rig.Root.transform);
+        // The rig's root is at the player's waist (a teleport puts it 0.8 above the floor); the tracking space is the floor.
+        rig.TrackingSpace = Make("TrackingSpace", rig.Root.transform, new Vector3(0, -0.8f, 0));
         rig.Head = Make("CenterEyeAnchor", rig.TrackingSpace.transform, new Vector3(0, 1.7f, 0));
         rig.Head.tag = "MainCamera";
         Add<Camera>(rig.Head);
@@ -418,6 +420,7 @@ public static class Scenes
         Add<MP3Translator>(translate).Set("VitesseTranslate", 0.01f);
 
         Rig rig = BuildRig(true);
+        rig.Root.transform.position = new Vector3(0, 0.8f, 0);
 
         // The menu's controller is added last, so the other menu scripts start before it hides their groups.
         GameObject canvas = Make("Canvas", null, new Vector3(0, 0, 2));
@@ -507,7 +510,7 @@ public static class Scenes
         Transform head = rig.Head.transform;
         Add<PostEffectMainCam>(rig.Head).Set("Post_Outline", new Shader("Post_Outline")).Set("DrawSimple", new Shader("DrawSimple"));
 
-        rig.Body = Make("Body", rig.Root.transform, new Vector3(0, 0.85f, 0), PlayerLayer);
+        rig.Body = Make("Body", rig.Root.transform, new Vector3(0, 0.05f, 0), PlayerLayer);
         var capsule = Add<CapsuleCollider>(rig.Body);
         capsule.radius = 0.3f;
         capsule.height = 1.7f;
@@ -516,10 +519,10 @@ public static class Scenes
         Add<InitWeaponsOnRack>(rig.RackSpace).Set("katana", prefabs.Katana).Set("pistol", prefabs.Pistol).Set("ar", prefabs.AR)
             .Set("smg", prefabs.SMG).Set("shotgun", prefabs.Shotgun).Set("ADDS", prefabs.Upgrades);
         var racks = new Dictionary<string, GameObject>();
-        foreach (var (name, local) in new[] { ("RackLeft", new Vector3(-0.3f, 0.9f, 0)), ("RackRight", new Vector3(0.3f, 0.9f, 0)), ("RackKatana", new Vector3(0, 1.2f, -0.25f)) })
+        foreach (var (name, local) in new[] { ("RackLeft", new Vector3(-0.3f, 0, 0)), ("RackRight", new Vector3(0.3f, 0, 0)), ("RackKatana", new Vector3(0, 0.3f, -0.25f)) })
         {
             racks[name] = Make(name, rig.RackSpace.transform, local);
-            Add<PlayerRacks>(racks[name]).Set("ReloadTime", 5f).Set("Rackspace", rig.RackSpace.GetComponent<RackSpacePlayer>());
+            Add<PlayerRacks>(racks[name]).Set("ReloadTime", 10f).Set("Rackspace", rig.RackSpace.GetComponent<RackSpacePlayer>());
         }
 
         // Teleport: the arc, its target and effects, and the six fade images in front of the eyes.
@@ -598,28 +601,29 @@ public static class Scenes
         for (int m = 1; m <= 3; m++)
         {
             Vector3 start = MissionStarts[m - 1];
-            GameObject ground = Make("Ground" + m, null, start + new Vector3(0, -0.6f, 20), Map);
+            Vector3 floor = start + new Vector3(0, -0.8f, 0);
+            GameObject ground = Make("Ground" + m, null, floor + new Vector3(0, -0.5f, 20), Map);
             Add<BoxCollider>(ground).size = new Vector3(60, 1, 80);
-            NavMesh.AddWalkableBox(start + new Vector3(0, 0, 20), new Vector3(60, 1, 80));
+            NavMesh.AddWalkableBox(floor + new Vector3(0, 0, 20), new Vector3(60, 1, 80));
 
             GameObject path = Make("Path" + m, paths.transform);
             var points = new List<PathAndZone>();
             for (int k = 1; k <= 2; k++)
             {
-                GameObject point = Make("Checkpoint" + m + "_" + k, path.transform, start + new Vector3(0, 0, 7 * k));
+                GameObject point = Make("Checkpoint" + m + "_" + k, path.transform, floor + new Vector3(0, 0, 7 * k));
                 Add<MeshRenderer>(point).sharedMaterial = Mat();
                 Make("Objectif", point.transform);
                 points.Add(new PathAndZone(point, 10 * m + k));
-                GameObject spawner = Make("Spawner" + m + "_" + k, null, start + new Vector3(k == 1 ? -4 : 4, 0, 7 * k + 8));
+                GameObject spawner = Make("Spawner" + m + "_" + k, null, floor + new Vector3(k == 1 ? -4 : 4, 0, 7 * k + 8));
                 spawner.transform.rotation = Quaternion.Euler(0, 180, 0);
                 Add<EnemySpawner>(spawner).Set("Zone", 10 * m + k).Set("Enemies", new[] { prefabs.Robot });
             }
-            GameObject landing = Make("BossLanding" + m, null, start + new Vector3(0, 0, 30));
+            GameObject landing = Make("BossLanding" + m, null, floor + new Vector3(0, 0, 30));
             Add<CheckpointPath>(path).Set("Path", points.ToArray()).Set("MissionNumber", m)
                 .Set("HasBoss", m == 3).Set("Boss", prefabs.HeavyBot).Set("BossLandingPosition", landing.transform)
                 .Set("Spaceship", prefabs.Spaceship);
         }
-        prefabs.HeavyBot.GetComponent<StateMoveHeavy>().SpawnPosition = MissionStarts[2] + new Vector3(0, 0, 30);
+        prefabs.HeavyBot.GetComponent<StateMoveHeavy>().SpawnPosition = MissionStarts[2] + new Vector3(0, -0.8f, 30);
 
         // A drone patrolling away from the paths.
         GameObject drone = Instantiate(prefabs.Drone, MissionStarts[0] + new Vector3(20, 4, 40));

@@ -320,12 +320,24 @@ namespace UnityEngine
             if (rb != null && rb.gameObject != c.gameObject) Engine.Send(rb.gameObject, message, arg);
         }
 
+        static void Touch(Rigidbody rb, Collider m, Collider o)
+        {
+            Vector3 point = o.bounds.ClosestPoint(m.bounds.center);
+            Vector3 v = rb.velocity;
+            Notify(o, "OnCollisionEnter", new Collision { collider = m, impulse = v * rb.mass, relativeVelocity = v, contacts = new[] { new ContactPoint { point = point } } });
+            Notify(m, "OnCollisionEnter", new Collision { collider = o, impulse = -v * rb.mass, relativeVelocity = -v, contacts = new[] { new ContactPoint { point = point } } });
+        }
+
         /// <summary>Moves a body in small steps; on meeting a solid collider it stops there.</summary>
         static void Move(Rigidbody rb, Vector3 delta)
         {
             var mine = rb.detectCollisions ? rb.Colliders().Where(c => !c.isTrigger).ToArray() : new Collider[0];
             var others = All().Where(c => !c.isTrigger && c.attachedRigidbody != rb).ToArray();
             var touching = others.Where(o => mine.Any(m => m.bounds.Intersects(o.bounds))).ToArray();
+            // Something that came into the body since the last step (the body was moved) touches it now.
+            foreach (Collider m in mine)
+                foreach (Collider o in touching)
+                    if (m.bounds.Intersects(o.bounds) && contacts.Add((m, o))) Touch(rb, m, o);
             int steps = Math.Max(1, (int)Math.Ceiling(delta.magnitude / 0.1f));
             for (int s = 0; s < steps; s++)
             {
@@ -336,13 +348,7 @@ namespace UnityEngine
                     {
                         if (touching.Contains(o) || !m.bounds.Intersects(o.bounds)) continue;
                         rb.transform.position = before;
-                        if (contacts.Add((m, o)))
-                        {
-                            Vector3 point = o.bounds.ClosestPoint(m.bounds.center);
-                            Vector3 v = rb.velocity;
-                            Notify(o, "OnCollisionEnter", new Collision { collider = m, impulse = v * rb.mass, relativeVelocity = v, contacts = new[] { new ContactPoint { point = point } } });
-                            Notify(m, "OnCollisionEnter", new Collision { collider = o, impulse = -v * rb.mass, relativeVelocity = -v, contacts = new[] { new ContactPoint { point = point } } });
-                        }
+                        if (contacts.Add((m, o))) Touch(rb, m, o);
                         rb.velocity = Vector3.zero;
                         rb.angularVelocity = Vector3.zero;
                         return;

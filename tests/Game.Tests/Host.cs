@@ -63,6 +63,7 @@ public static class Host
     public static void Reset(int mission = 0)
     {
         Engine.Reset();
+        UnityEngine.Random.InitState(7);
         foreach (string f in Directory.GetFiles(Application.persistentDataPath)) File.Delete(f);
         GlobalController.OculusId = "0";
         GlobalController.OculusName = string.Empty;
