@@ -508,6 +508,8 @@ public static class Scenes
     {
         Rig rig = MissionRig = BuildRig(false);
         Transform head = rig.Head.transform;
+        rig.Head.layer = PlayerLayer;
+        Add<SphereCollider>(rig.Head).radius = 0.15f;
         Add<PostEffectMainCam>(rig.Head).Set("Post_Outline", new Shader("Post_Outline")).Set("DrawSimple", new Shader("DrawSimple"));
 
         rig.Body = Make("Body", rig.Root.transform, new Vector3(0, 0.05f, 0), PlayerLayer);
@@ -540,7 +542,7 @@ public static class Scenes
         // HUD
         GameObject hud = Make("HUD", head, new Vector3(0, 0, 1));
         Add<Hour>(Label("Hour", hud.transform).gameObject);
-        GameObject turn = Make("TurnHint", hud.transform);
+        GameObject turn = Make("TurnHint");
         Picture("Arrow", turn.transform);
         Picture("Frame", turn.transform);
         Label("Hint", turn.transform, "Turn around");

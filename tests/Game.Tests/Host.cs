@@ -104,7 +104,7 @@ public static class Host
         while (!done() && clock.Elapsed.TotalSeconds < 15)
         {
             Engine.Frame(Dt);
-            System.Threading.Thread.Sleep(2);
+            System.Threading.Thread.Sleep((int)(Dt * 1000));
         }
         return done();
     }
