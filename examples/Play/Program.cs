@@ -18,7 +18,7 @@ public static class Program
         Scenes.Install(Path.Combine(Directory.GetCurrentDirectory(), "save"));
         SceneManager.sceneLoaded += (scene, mode) => Console.WriteLine($"[scene] {scene.name} loaded");
         SceneManager.LoadScene("Menu");
-        Engine.Frame(Dt);
+        Frame();
 
         // Menu: the right hand's laser on the missions button, then on mission 1's, trigger each time.
         Run(() => GameObject.Find("Missions") == null, 2);
@@ -90,10 +90,17 @@ public static class Program
     {
         for (float t = 0; t < seconds; t += Dt)
         {
-            Engine.Frame(Dt);
+            Frame();
             if (done()) return true;
         }
         return done();
+    }
+
+    /// <summary>One frame, in real time as the engine runs them (the score server answers in real time).</summary>
+    static void Frame()
+    {
+        Engine.Frame(Dt);
+        System.Threading.Thread.Sleep((int)(Dt * 1000));
     }
 
     /// <summary>Points the hand's laser at a menu button and pulls the trigger.</summary>
@@ -102,7 +109,7 @@ public static class Program
         hand.transform.rotation = Quaternion.LookRotation(GameObject.Find(button).transform.position - hand.transform.position);
         Run(() => false, 0.1f);
         OVRInput.RightHand.IndexTrigger = 1;
-        Engine.Frame(Dt);
+        Frame();
         OVRInput.RightHand.IndexTrigger = 0;
         Run(() => false, 0.1f);
     }
@@ -114,9 +121,9 @@ public static class Program
         hand.transform.rotation = Quaternion.LookRotation(torso.position - hand.transform.position);
         Run(() => false, 0.25f);
         OVRInput.RightHand.IndexTrigger = 1;
-        Engine.Frame(Dt);
+        Frame();
         OVRInput.RightHand.IndexTrigger = 0;
-        Engine.Frame(Dt);
+        Frame();
     }
 
     static void Walk(Transform player, Vector3 to)
@@ -124,7 +131,7 @@ public static class Program
         Vector3 d = to - player.position;
         d.y = 0;
         player.position += d.normalized * Mathf.Min(2f * Dt, d.magnitude);
-        Engine.Frame(Dt);
+        Frame();
     }
 
     /// <summary>The checkpoint that the game shows as the current one (drawn opaque white), if any.</summary>

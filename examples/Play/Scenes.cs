@@ -231,6 +231,15 @@ public static class Scenes
         return skin;
     }
 
+    /// <summary>A robot's body: kinematic while it is animated, standing on a solid box under its feet.</summary>
+    static void Feet(GameObject go, float width)
+    {
+        var feet = Add<BoxCollider>(go);
+        feet.size = new Vector3(width, 0.2f, width);
+        feet.center = new Vector3(0, 0.1f, 0);
+        Add<Rigidbody>(go).isKinematic = true;
+    }
+
     static GameObject Robot(Prefabs p)
     {
         GameObject go = Make("Robot", null, default, Enemy);
@@ -248,10 +257,7 @@ public static class Scenes
         var grab = Add<SphereCollider>(go);
         grab.isTrigger = true;
         grab.center = new Vector3(0, 1, 0);
-        var feet = Add<BoxCollider>(go);
-        feet.size = new Vector3(0.4f, 0.2f, 0.4f);
-        feet.center = new Vector3(0, 0.1f, 0);
-        Add<Rigidbody>(go).isKinematic = true;
+        Feet(go, 0.4f);
         Add<NavMeshAgent>(go);
         Add<Animator>(go);
         Add<RobotLive>(go);
@@ -284,10 +290,7 @@ public static class Scenes
         var legBody = Add<Rigidbody>(leg);
         legBody.isKinematic = true;
         Add<CharacterJoint>(leg);
-        var feet = Add<BoxCollider>(go);
-        feet.size = new Vector3(1, 0.2f, 1);
-        feet.center = new Vector3(0, 0.1f, 0);
-        Add<Rigidbody>(go).isKinematic = true;
+        Feet(go, 1);
         Add<NavMeshAgent>(go);
         Add<Animator>(go);
         Add<RobotLive>(go);

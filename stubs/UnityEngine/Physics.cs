@@ -308,7 +308,7 @@ namespace UnityEngine
                     Notify(a, msg, b);
                     Notify(b, msg, a);
                 }
-            contacts.RemoveWhere(p => p.Item1.isTrigger || p.Item2.isTrigger);
+            contacts.RemoveWhere(p => p.Item1.isTrigger || p.Item2.isTrigger || p.Item1.destroyed || p.Item2.destroyed);
             contacts.UnionWith(now);
         }
 

@@ -33,6 +33,16 @@ public class MissionTests
         return (FireWeapons)Rig.Right.EquippedWeapon;
     }
 
+    /// <summary>Mission 1 with this weapon on the right of the belt, taken in the right hand.</summary>
+    static FireWeapons WithRightWeapon(WeaponsType type)
+    {
+        Reset(1);
+        WeaponsManager.GetWeaponsOnBelt.RightWeapon.SetWeapon(type);
+        WeaponsManager.notLoaded = false;
+        Open("Monde1");
+        return TakeFromRack("RackRight");
+    }
+
     static void Aim(HandsWeapon hand, Vector3 at) => hand.transform.rotation = Quaternion.LookRotation(at - hand.transform.position);
 
     [Fact]
@@ -180,11 +190,7 @@ public class MissionTests
     [Fact]
     public void AutofireKeepsItsRateAndMissesAreCounted()
     {
-        Reset(1);
-        WeaponsManager.GetWeaponsOnBelt.RightWeapon.SetWeapon(WeaponsType.SMG);
-        WeaponsManager.notLoaded = false;
-        Open("Monde1");
-        FireWeapons smg = TakeFromRack("RackRight");
+        FireWeapons smg = WithRightWeapon(WeaponsType.SMG);
         Aim(Rig.Right, Rig.Right.transform.position + new Vector3(0, -1, 2));
         Wait(0.2f);
         OVRInput.RightHand.IndexTrigger = 1;
@@ -216,11 +222,7 @@ public class MissionTests
     [Fact]
     public void ShotgunFiresItsPellets()
     {
-        Reset(1);
-        WeaponsManager.GetWeaponsOnBelt.RightWeapon.SetWeapon(WeaponsType.SHOTGUN);
-        WeaponsManager.notLoaded = false;
-        Open("Monde1");
-        FireWeapons shotgun = TakeFromRack("RackRight");
+        FireWeapons shotgun = WithRightWeapon(WeaponsType.SHOTGUN);
         StateMachineAI robot = Spawn(Scenes.Assets.Robot, Floor(1) + new Vector3(0, 0, 4));
         Aim(Rig.Right, robot.transform.Find("Torso").position);
         Wait(0.2f);

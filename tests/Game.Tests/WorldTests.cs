@@ -206,6 +206,14 @@ public class WorldTests
         Assert.Equal(points[2], tracks.GetPoint(7));
         Assert.Equal(points[4], tracks.GetPoint(4));
         Assert.Null(Scenes.Make("Empty").AddComponent<WaypointTracks>().Set("PointPath", new GameObject[0]).GetPoint(0));
+
+        GameObject heavy = UnityEngine.Object.Instantiate(Scenes.Assets.HeavyBot, Start + new Vector3(0, -0.8f, 20), Quaternion.identity);
+        Wait(0.2f);
+        Engine.DrawGizmos();
+        Assert.Contains(Gizmos.Lines, l => l.from == points[4].transform.position && l.to == points[0].transform.position);
+        Assert.Contains(Gizmos.Lines, l => l.from == points[1].transform.position && l.to == points[2].transform.position);
+        Vector3 top = heavy.transform.Find("Top").position;
+        Assert.Contains(Gizmos.Lines, l => l.from == top && Mathf.Abs(Vector3.Distance(l.from, l.to) - 5) < 1e-3f);
     }
 
     [Fact]
