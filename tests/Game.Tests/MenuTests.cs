@@ -152,6 +152,8 @@ public class MenuTests
         Assert.True(audio.loop && audio.isPlaying);
 
         sound.PreviousSong();
+        Engine.Frame(Dt);
+        Assert.True(audio.volume < 1 && audio.clip.name == "Neon_Alley_loop");
         Assert.True(Run(() => audio.clip.name == "Big_Fish_intro", 2));
         Assert.Equal(1f, audio.volume);
         sound.NextSong();

@@ -412,7 +412,16 @@ public class MissionTests
         Wait(0.05f);
         Assert.Equal(Rig.Right.transform.Find("TakenPos"), robot.transform.parent);
         Assert.False(robot.enabled);
-        Assert.True(robot.transform.Find("Torso").GetComponent<PhysicsWeapon>().enabled);
+        PhysicsWeapon part = robot.transform.Find("Torso").GetComponent<PhysicsWeapon>();
+        Assert.True(part.enabled);
+        Assert.True(Grab(Rig.Left, part.transform));
+        Assert.Equal(Rig.Left.transform.Find("TakenPos"), part.transform.parent);
+        Assert.True(Run(() => part.Statetakable == TakableState.Taked, 2));
+        Engine.Frame(Dt);
+        Assert.Equal(50f, part.joint.breakForce);
+        OVRInput.LeftHand.HandTrigger = 0;
+        Engine.Frame(Dt);
+        Assert.Equal(robot.transform, part.transform.parent);
         OVRInput.RightHand.HandTrigger = 0;
         Engine.Frame(Dt);
         Engine.Frame(Dt);
