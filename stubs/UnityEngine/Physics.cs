@@ -295,14 +295,16 @@ namespace UnityEngine
             }
 
             var live = All().ToArray();
+            var bounds = live.Select(c => c.bounds).ToArray();
+            var owners = live.Select(c => c.attachedRigidbody).ToArray();
             var now = new HashSet<(Collider, Collider)>();
             for (int i = 0; i < live.Length; i++)
                 for (int j = i + 1; j < live.Length; j++)
                 {
                     Collider a = live[i], b = live[j];
                     if (!(a.isTrigger || b.isTrigger)) continue;
-                    if (a.attachedRigidbody != null && a.attachedRigidbody == b.attachedRigidbody) continue;
-                    if (!a.bounds.Intersects(b.bounds)) continue;
+                    if (owners[i] != null && owners[i] == owners[j]) continue;
+                    if (!bounds[i].Intersects(bounds[j])) continue;
                     now.Add((a, b));
                     string msg = contacts.Contains((a, b)) ? "OnTriggerStay" : "OnTriggerEnter";
                     Notify(a, msg, b);
