@@ -91,6 +91,25 @@ public class MenuTests
     }
 
     [Fact]
+    public void ServerErrorsReachTheErrorCallbacks()
+    {
+        SignedInMenu("1020304", "Alice");
+        MissionList.Fetched = new List<APIMission> { new APIMission { LocalId = "not-a-mission", Name = "Nowhere" } };
+        APIError read = null, post = null;
+        APIClient.GetScoresForMission(1, s => Assert.Fail("answered"), e => read = e);
+        APIClient.PostScore(1, 10, (s, r) => Assert.Fail("answered"), e => post = e);
+        Assert.True(Answered(() => read != null && post != null));
+        foreach (APIError e in new[] { read, post })
+        {
+            Assert.True(e.isHttpError && !e.isNetworkError && !e.isValueError);
+            Assert.Equal("HTTP/1.1 404 Not Found", e.message);
+        }
+        APIError range = null;
+        APIClient.PostScore(2, 10, (s, r) => Assert.Fail("answered"), e => range = e);
+        Assert.Equal("Mission index out of range", range.message);
+    }
+
+    [Fact]
     public void LocalUserScoresComeWithTheirMissionNames()
     {
         PostScore("5550001", "Erin", 1, 120);
