@@ -8,7 +8,6 @@ namespace Oculus.Platform
     public static class Core
     {
         internal static bool initialized;
-        public static bool IsInitialized() => initialized;
         public static void Initialize(string appId = null) => initialized = true;
     }
 
@@ -23,13 +22,11 @@ namespace Oculus.Platform
         public bool IsError => Error != null;
         public T Data { get; internal set; }
         internal Error Error { get; set; }
-        public Error GetError() => Error;
     }
 
     public class Request
     {
-        public ulong RequestID { get; }
-        public Request(ulong requestID) { RequestID = requestID; }
+        public Request(ulong requestID) { }
         /// <summary>Delivers the answers that have come (here: they come at once).</summary>
         public static void RunCallbacks() { }
     }

@@ -130,7 +130,6 @@ namespace UnityEngine
         public Transform transform => owner?.transform;
         public override string name { get => owner.name; set => owner.name = value; }
         public string tag { get => owner.tag; set => owner.tag = value; }
-        public bool CompareTag(string t) => owner.tag == t;
         public Component GetComponent(Type type) => owner.GetComponent(type);
         public T GetComponent<T>() => owner.GetComponent<T>();
         public T[] GetComponents<T>() => owner.GetComponents<T>();
@@ -166,7 +165,6 @@ namespace UnityEngine
         public void StopCoroutine(Coroutine routine) { if (routine != null) routine.stopped = true; }
         public void StopAllCoroutines() => Engine.StopCoroutines(this, null);
         public void Invoke(string methodName, float time) => Engine.Invoke(this, methodName, time);
-        public static void print(object message) => Debug.Log(message);
     }
 
     public sealed class Coroutine

@@ -31,7 +31,6 @@ namespace UnityEngine
         public float distance;
         public Collider collider;
         public Transform transform => collider == null ? null : collider.attachedRigidbody != null ? collider.attachedRigidbody.transform : collider.transform;
-        public Rigidbody rigidbody => collider?.attachedRigidbody;
     }
 
     public struct Bounds
@@ -52,7 +51,6 @@ namespace UnityEngine
         public static implicit operator int(LayerMask m) => m.value;
         public static implicit operator LayerMask(int v) => new LayerMask { value = v };
         public static int NameToLayer(string name) => names.Where(kv => kv.Value == name).Select(kv => kv.Key).DefaultIfEmpty(-1).First();
-        public static string LayerToName(int layer) => names.TryGetValue(layer, out string n) ? n : "";
         public static int GetMask(params string[] layerNames) =>
             layerNames.Select(NameToLayer).Where(l => l >= 0).Aggregate(0, (m, l) => m | (1 << l));
     }
@@ -220,7 +218,6 @@ namespace UnityEngine
     {
         public float breakForce { get; set; } = float.PositiveInfinity;
         public float breakTorque { get; set; } = float.PositiveInfinity;
-        public Rigidbody connectedBody { get; set; }
     }
 
     public struct ContactPoint
@@ -233,7 +230,6 @@ namespace UnityEngine
         public Collider collider { get; internal set; }
         public Transform transform => collider.attachedRigidbody != null ? collider.attachedRigidbody.transform : collider.transform;
         public GameObject gameObject => collider.gameObject;
-        public Rigidbody rigidbody => collider.attachedRigidbody;
         public Vector3 impulse { get; internal set; }
         public Vector3 relativeVelocity { get; internal set; }
         public ContactPoint[] contacts { get; internal set; }
@@ -242,7 +238,7 @@ namespace UnityEngine
     public static class Physics
     {
         public const int DefaultRaycastLayers = ~4;
-        public static Vector3 gravity { get; set; } = new Vector3(0, -9.81f, 0);
+        static readonly Vector3 gravity = new Vector3(0, -9.81f, 0);
         internal static readonly HashSet<(Collider, Collider)> contacts = new HashSet<(Collider, Collider)>();
 
         static IEnumerable<Collider> All() =>
@@ -261,9 +257,6 @@ namespace UnityEngine
             return hits.OrderBy(h => h.distance).ToArray();
         }
 
-        public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers) =>
-            RaycastAll(new Ray(origin, direction), maxDistance, layerMask);
-
         public static bool Raycast(Ray ray, out RaycastHit hit, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers,
             QueryTriggerInteraction q = QueryTriggerInteraction.UseGlobal)
         {
@@ -275,9 +268,6 @@ namespace UnityEngine
         public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hit, float maxDistance = float.PositiveInfinity,
             int layerMask = DefaultRaycastLayers, QueryTriggerInteraction q = QueryTriggerInteraction.UseGlobal) =>
             Raycast(new Ray(origin, direction), out hit, maxDistance, layerMask, q);
-
-        public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers) =>
-            Raycast(new Ray(origin, direction), out _, maxDistance, layerMask);
 
         /// <summary>One physics step: bodies move, then overlaps send trigger and collision messages.</summary>
         internal static void Step(float dt)

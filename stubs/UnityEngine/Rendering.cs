@@ -30,10 +30,8 @@ namespace UnityEngine
     {
         internal static readonly List<RenderTexture> temporaries = new List<RenderTexture>();
         public RenderTextureFormat format { get; set; }
-        public bool IsCreated { get; private set; }
-        /// <summary>What was last copied in, and through which material.</summary>
+        /// <summary>What was last copied in.</summary>
         public Texture blitSource { get; internal set; }
-        public Material blitMaterial { get; internal set; }
 
         public RenderTexture(int width, int height, int depth = 0, RenderTextureFormat format = RenderTextureFormat.Default)
         {
@@ -41,7 +39,7 @@ namespace UnityEngine
             this.height = height;
             this.format = format;
         }
-        public bool Create() => IsCreated = true;
+        public bool Create() => true;
 
         public static RenderTexture GetTemporary(int width, int height, int depth = 0, RenderTextureFormat format = RenderTextureFormat.Default)
         {
@@ -62,7 +60,6 @@ namespace UnityEngine
         {
             if (dest == null) return;
             dest.blitSource = source;
-            dest.blitMaterial = mat;
         }
     }
 
@@ -242,7 +239,6 @@ namespace UnityEngine
 
         public bool GetBool(string n) => bools.TryGetValue(n, out bool b) && b;
         public void SetBool(string n, bool v) => bools[n] = v;
-        public int GetInteger(string n) => ints.TryGetValue(n, out int i) ? i : 0;
         public void SetInteger(string n, int v) => ints[n] = v;
         public float GetFloat(string n) => floats.TryGetValue(n, out float f) ? f : 0f;
         public void SetFloat(string n, float v) => floats[n] = v;
@@ -281,7 +277,7 @@ namespace UnityEngine
             paused = false;
         }
         public void Pause() => paused = true;
-        public void Stop() { playing = paused = false; time = 0; }
+        void Stop() { playing = paused = false; time = 0; }
 
         void IFrameUpdated.FrameUpdate()
         {

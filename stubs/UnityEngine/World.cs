@@ -210,12 +210,11 @@ namespace UnityEngine.AI
     {
         Vector3[] corners = new Vector3[0];
         int next;
-        Vector3 lastPosition;
         public float speed { get; set; } = 3.5f;
         public bool isStopped { get; set; }
         public float stoppingDistance { get; set; }
         public Vector3 velocity { get; private set; }
-        public bool hasPath => next < corners.Length;
+        bool hasPath => next < corners.Length;
 
         public Vector3 destination
         {
@@ -267,7 +266,6 @@ namespace UnityEngine.AI
                 }
             }
             velocity = Time.deltaTime > 0 ? (transform.position - start) / Time.deltaTime : Vector3.zero;
-            lastPosition = transform.position;
         }
     }
 }
@@ -291,7 +289,6 @@ namespace UnityEngine.Networking
         internal byte[] bytes = new byte[0];
         /// <summary>The body received; empty when nothing came.</summary>
         public byte[] data => bytes;
-        public string text => System.Text.Encoding.UTF8.GetString(bytes);
     }
     public class DownloadHandlerBuffer : DownloadHandler { }
 

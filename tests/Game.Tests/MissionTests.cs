@@ -170,6 +170,7 @@ public class MissionTests
         Assert.Equal(0, GlobalController.MissedShots);
         Assert.Equal(11, pistol.CurrentLoad);
         Assert.Equal("11", Text(pistol.transform.Find("Canvas/Balles")));
+        Assert.Equal(1, pistol.transform.Find("PS").GetComponent<ParticleSystem>().emitted);
         Assert.False(robot);
         Assert.True(GlobalController.Score > score);
         Wait(0.3f);
