@@ -15,6 +15,9 @@ public static class Program
 
     public static int Main()
     {
+        // The score server stand-in on this machine, unless API_URI names another.
+        if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable("API_URI")))
+            Environment.SetEnvironmentVariable("API_URI", "http://127.0.0.1:5080");
         Scenes.Install(Path.Combine(Directory.GetCurrentDirectory(), "save"));
         SceneManager.sceneLoaded += (scene, mode) => Console.WriteLine($"[scene] {scene.name} loaded");
         SceneManager.LoadScene("Menu");
