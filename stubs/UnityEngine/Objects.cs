@@ -59,7 +59,7 @@ namespace UnityEngine
             transformRef = (Transform)Engine.Attach(this, t);
             Engine.Register(this);
             foreach (Type type in types)
-                if (type != typeof(RectTransform)) AddComponent(type);
+                if (!typeof(Transform).IsAssignableFrom(type)) AddComponent(type);
         }
 
         public Transform transform => transformRef;
