@@ -22,7 +22,7 @@ public class MenuTests
     static bool Shown(string group) => Canvas.Find(group).gameObject.activeSelf;
     static void Click(string button) => Canvas.GetComponentsInChildren<Button>(true).First(b => b.name == button).onClick.Invoke();
 
-    static void SignedInMenu(string id, string name)
+    internal static void SignedInMenu(string id, string name)
     {
         SignIn(id, name);
         MissionList.Fetched = null;

@@ -64,8 +64,8 @@ public class RulesTests
     [Fact]
     public void EndOfLevelPostsTheScoreAndShowsTheRanking()
     {
-        SignIn("4242421", "Dana");
-        MissionList.Fetched = null;
+        // The missions come from the menu, as in the game, so the score is not sent before they are known.
+        MenuTests.SignedInMenu("4242421", "Dana");
         Reset(3);
         GlobalController.Score = 5000;
         GlobalController.Shots = 4;
