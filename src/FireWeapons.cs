@@ -81,6 +81,7 @@ public class FireWeapons : Weapons
     {
         timer.ResetIterations();
         timer.ResetTime();
+        timer.SetEnabled(true);
     }
 
     public override bool Attack(ShootingType type)

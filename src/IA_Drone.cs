@@ -106,6 +106,7 @@ public class IA_Drone : MonoBehaviour
                 ShootAltern = true;
             }
             munition.GetComponent<Rigidbody>().velocity = RotationShoot.forward * 500f * Time.deltaTime;
+            munition.GetComponent<BulletScript>().shooter = transform;
             waitShoot = 2f;
         }
         else

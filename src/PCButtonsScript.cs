@@ -92,15 +92,15 @@ public class PCButtonsScript : MonoBehaviour
     }
 
     /// <summary>
-    /// Builds the displayed title from the clip name. Underscores become spaces and "intro"/"loop"
-    /// are removed, so "Night_Run_loop" shows as "Night Run ".
+    /// Builds the displayed title from the name of the track that plays or is starting. Underscores
+    /// become spaces and "intro"/"loop" are removed, so "Night_Run_intro" shows as "Night Run ".
     /// </summary>
     private void UpdateSongName()
     {
         var txt1 = refTranslator.transform.GetChild(0).GetComponent<Text>();
         var txt2 = refTranslator.transform.GetChild(1).GetComponent<Text>();
 
-        string song_name = ((AudioClip)audio.clip).name;
+        string song_name = audioSource.GetComponent<SoundManager>().Current.intro.name;
         song_name = song_name.Replace("_", " ");
         song_name = song_name.Replace("intro", string.Empty);
         song_name = song_name.Replace("loop", string.Empty);

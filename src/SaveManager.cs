@@ -90,9 +90,8 @@ public static class SaveLoadClass
 		if (File.Exists (Application.persistentDataPath + "/saveStatistics.hbep")) {
 			BinaryFormatter bf = new BinaryFormatter ();
 			bf.Binder = new SaveBinder ();
-			FileStream file = File.Open (Application.persistentDataPath + "/saveStatistics.hbep", FileMode.Open);//open file
-			// A file with a different root type makes the cast throw, and the stream is then left
-			// open.
+			using FileStream file = File.Open (Application.persistentDataPath + "/saveStatistics.hbep", FileMode.Open);//open file
+			// A file with a different root type makes the cast throw.
 			StatisticsManager.GetStats = (Statistics)bf.Deserialize (file);//take class of file , cast into the right class , and apply into the StatisticsManager
 			file.Close ();//close file
 		}
@@ -132,7 +131,7 @@ public static class SaveLoadClass
 		if (File.Exists (Application.persistentDataPath + "/saveSettings.hbep")) {
 			BinaryFormatter bf = new BinaryFormatter ();
 			bf.Binder = new SaveBinder ();
-			FileStream file = File.Open (Application.persistentDataPath + "/saveSettings.hbep", FileMode.Open);//open file
+			using FileStream file = File.Open (Application.persistentDataPath + "/saveSettings.hbep", FileMode.Open);//open file
 			SettingsManager.GetSettings = (Settings)bf.Deserialize (file);//take class of file , cast into the right class , and apply into the SettingsManager
 			file.Close ();//close file
 		}
@@ -170,7 +169,7 @@ public static class SaveLoadClass
 		if (File.Exists (Application.persistentDataPath + "/saveObjectives.hbep")) {
 			BinaryFormatter bf = new BinaryFormatter ();
 			bf.Binder = new SaveBinder ();
-			FileStream file = File.Open (Application.persistentDataPath + "/saveObjectives.hbep", FileMode.Open);//open file
+			using FileStream file = File.Open (Application.persistentDataPath + "/saveObjectives.hbep", FileMode.Open);//open file
 			// The objectives are saved as an array of lists, so the cast has to match that exact
 			// shape.
 			ObjectivesManager.GetTabObjectives = (List<Objectives>[])bf.Deserialize (file);//take class of file , cast into the right class , and apply into the ObjectivesManager
@@ -201,7 +200,7 @@ public static class SaveLoadClass
 		if (File.Exists (Application.persistentDataPath + "/saveWeapons.hbep")) {
 			BinaryFormatter bf = new BinaryFormatter ();
 			bf.Binder = new SaveBinder ();
-			FileStream file = File.Open (Application.persistentDataPath + "/saveWeapons.hbep", FileMode.Open);//open file
+			using FileStream file = File.Open (Application.persistentDataPath + "/saveWeapons.hbep", FileMode.Open);//open file
 			WeaponsManager.GetWeaponsOnBelt = (WeaponsToSave)bf.Deserialize (file);//take class of file , cast into the right class , and apply into the WeaponsManager
 			file.Close ();//close file
 		}

@@ -26,13 +26,15 @@ public class SoundManager : MonoBehaviour
     public Music[] album;
     private int track;
     private AudioSource audioSource;
+    public Music Current { get { return album[track]; } }
 
     void Start()
     {
         audioSource = GetComponent<AudioSource>();
         // The first track is picked by the active mission index, so album needs an entry for every
         // mission index.
-        PlayMusicWithIntro(album[MissionsManager.activeMission]);
+        track = MissionsManager.activeMission;
+        PlayMusicWithIntro(album[track]);
     }
 
     public void PlayPause() {

@@ -136,7 +136,8 @@ public static class Scenes
 
             p.Katana = Make("Katana");
             Make("TakePos", p.Katana.transform);
-            Add<CapsuleCollider>(p.Katana).isTrigger = true;
+            var take = Add<CapsuleCollider>(p.Katana);
+            (take.isTrigger, take.radius, take.height, take.direction) = (true, 0.1f, 0.9f, 2);
             Add<BoxCollider>(p.Katana).size = new Vector3(0.05f, 0.05f, 0.9f);
             Add<Sabre>(p.Katana);
             p.Katana.GetComponent<Rigidbody>().isKinematic = true;
@@ -320,8 +321,8 @@ public static class Scenes
     {
         GameObject go = Make("Drone", null, default, Enemy);
         GameObject turret = Make("RotationShoot", go.transform);
-        Make("RShoot", turret.transform, new Vector3(0.2f, 0, 0.3f));
-        Make("LShoot", turret.transform, new Vector3(-0.2f, 0, 0.3f));
+        Make("RShoot", turret.transform, new Vector3(0.2f, 0, 0.5f));
+        Make("LShoot", turret.transform, new Vector3(-0.2f, 0, 0.5f));
         Add<SphereCollider>(go).radius = 0.4f;
         var body = Add<Rigidbody>(go);
         body.isKinematic = true;

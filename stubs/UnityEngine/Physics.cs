@@ -148,11 +148,28 @@ namespace UnityEngine
     {
         public float radius { get; set; } = 0.5f;
         public float height { get; set; } = 2f;
+        /// <summary>The axis of the capsule: 0 x, 1 y, 2 z.</summary>
+        public int direction { get; set; } = 1;
         float Half => Math.Max(0, height / 2 - radius);
-        internal override Bounds LocalBounds => new Bounds(center, new Vector3(radius * 2, Math.Max(height, radius * 2), radius * 2));
+        internal override Bounds LocalBounds => new Bounds(center, Axis(new Vector3(radius * 2, Math.Max(height, radius * 2), radius * 2)));
+
+        /// <summary>Swaps y with the capsule's axis (its own inverse).</summary>
+        Vector3 Axis(Vector3 v)
+        {
+            if (direction != 1) (v[direction], v.y) = (v.y, v[direction]);
+            return v;
+        }
+
         internal override float LocalRay(Vector3 o, Vector3 d, out Vector3 normal)
         {
-            // The two end spheres, then the side of the cylinder between them (axis along y).
+            float t = AlongY(center + Axis(o - center), Axis(d), out normal);
+            normal = Axis(normal);
+            return t;
+        }
+
+        float AlongY(Vector3 o, Vector3 d, out Vector3 normal)
+        {
+            // The two end spheres, then the side of the cylinder between them.
             float best = -1;
             normal = Vector3.zero;
             Vector3 m = o - center;

@@ -175,7 +175,8 @@ public class MenuTests
         Assert.True(audio.volume < 1 && audio.clip.name == "Neon_Alley_loop");
         Assert.True(Run(() => audio.clip.name == "Big_Fish_intro", 2));
         Assert.Equal(1f, audio.volume);
-        sound.NextSong();
+        Click("NextSongButton");
+        Assert.Equal("Alex Martin - Neon Alley ", Text(Find("TranslateController").transform.GetChild(0)));
         Assert.True(Run(() => audio.clip.name == "Neon_Alley_intro", 2));
         Click("PauseButton");
         Assert.False(audio.isPlaying);
@@ -186,6 +187,12 @@ public class MenuTests
         float z = title.position.z;
         Engine.Frame(Dt);
         Assert.Equal(z - 0.01f, title.position.z, 4);
+
+        // Back from mission 2, the next song follows the one that plays.
+        Load("Menu", 2);
+        Assert.Equal("Rampage_intro", Find<SoundManager>().GetComponent<AudioSource>().clip.name);
+        Click("NextSongButton");
+        Assert.Equal("Alex Martin - Big Fish ", Text(Find("TranslateController").transform.GetChild(0)));
     }
 
     [Fact]
@@ -304,6 +311,12 @@ public class MenuTests
         using (FileStream f = File.Create(Application.persistentDataPath + "/saveWeapons.hbep"))
             new BinaryFormatter().Serialize(f, new List<System.Uri>());
         Assert.Throws<SerializationException>(() => SaveLoadClass.LoadWeapons());
+        // The refused file is closed, so the loadout can be saved over it.
+        WeaponsManager.GetWeaponsOnBelt.LeftWeapon.SetWeapon(WeaponsType.SMG);
+        SaveLoadClass.SaveWeapons();
+        WeaponsManager.GetWeaponsOnBelt = null;
+        SaveLoadClass.LoadWeapons();
+        Assert.Equal(WeaponsType.SMG, WeaponsManager.GetWeaponsOnBelt.LeftWeapon.GetWeapon());
     }
 
     [Fact]

@@ -142,9 +142,21 @@ public class MissionTests
         Engine.Frame(Dt);
         Assert.False(hand.GetBool("Pistolet"));
 
+        // Taken again, a shot's vibration still stops after 0.25 s.
+        OVRInput.LeftHand.Velocity = Vector3.zero;
+        Assert.True(Grab(Rig.Left, pistol));
+        Assert.IsType<Pistolet>(Rig.Left.EquippedWeapon);
+        Wait(1);
+        Pull(OVRInput.LeftHand);
+        Assert.Equal((0.75f, 0.5f), OVRInput.GetControllerVibration(OVRInput.Controller.LTouch));
+        Wait(0.3f);
+        Assert.Equal((1f, 0f), OVRInput.GetControllerVibration(OVRInput.Controller.LTouch));
+        OVRInput.LeftHand.HandTrigger = 0;
+        Engine.Frame(Dt);
+
         // Nothing in reach: the hand targets what it points at.
         Transform katana = Find("RackKatana").transform.GetChild(0);
-        Rig.Right.transform.position = katana.position + new Vector3(0, 0, 2);
+        Rig.Right.transform.position = katana.position + new Vector3(0, 0, -2);
         Aim(Rig.Right, katana.position);
         Wait(0.05f);
         Assert.Equal(Scenes.OutlinedObjects, katana.gameObject.layer);
@@ -228,11 +240,17 @@ public class MissionTests
         Aim(Rig.Right, robot.transform.Find("Torso").position);
         Wait(0.2f);
         Pull(OVRInput.RightHand);
-        Assert.InRange(GlobalController.Shots + GlobalController.MissedShots, 1, 5);
-        Assert.True(GlobalController.Shots > 0);
+        Assert.InRange(GlobalController.Shots - GlobalController.MissedShots, 1, 5);
         Assert.Equal(5, shotgun.transform.Find("Pellets").GetComponentsInChildren<LineRenderer>().Length);
         Assert.False(robot);
         Assert.Equal(5, shotgun.CurrentLoad);
+
+        // Every pellet that hits counts as a shot; one in the ground is a miss as well.
+        int shots = GlobalController.Shots, missed = GlobalController.MissedShots;
+        Aim(Rig.Right, Rig.Right.transform.position - Vector3.up);
+        Wait(1);
+        Pull(OVRInput.RightHand);
+        Assert.Equal((shots + 5, missed + 5), (GlobalController.Shots, GlobalController.MissedShots));
     }
 
     [Fact]

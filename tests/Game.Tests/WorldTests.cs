@@ -29,9 +29,14 @@ public class WorldTests
         Assert.True(Vector3.Distance(from, drone.transform.position) > 1);
         Assert.False(spin == propeller.localRotation);
 
+        DetectBulletCollide life = Find<DetectBulletCollide>();
         drone.transform.position = Rig.Head.transform.position + new Vector3(0, 0, 6);
         Assert.True(Run(() => Find<BulletScript>() != null, 2.5f));
         Assert.True(Vector3.Dot(drone.transform.forward, Vector3.back) > 0.9f);
+        float health = life.current;
+        Assert.True(Run(() => Find<DamagedTriangle>() != null, 2));
+        Assert.Equal(health - 10, life.current, 0);
+        Assert.Equal(drone.transform, Find<DamagedTriangle>().FromShooter);
 
         Assert.True(Grab(Rig.Right, Find("RackRight").transform.GetChild(0)));
         Rig.Right.transform.localPosition = new Vector3(0.25f, 1.3f, 0.4f);
