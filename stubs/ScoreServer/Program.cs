@@ -85,6 +85,8 @@ public class ScoreServer
                 List<Score> board = Best(scores.Where(s => s.Mission == score.Mission)).ToList();
                 // A window of ten around the new score; the rank is that of the first one listed.
                 int first = Math.Max(0, board.IndexOf(score) - 4);
+                // It starts at the first of a group of equal points, so the ranks that follow are right.
+                while (first > 0 && board[first - 1].Points == board[first].Points) first--;
                 int rank = 1 + board.Count(s => s.Points > board[first].Points);
                 return Json(new JsonObject { ["scores"] = List(board.Skip(first).Take(10)), ["rank"] = rank });
             }

@@ -225,7 +225,9 @@ namespace UnityEngine
             AddTorque(Vector3.Cross(position - transform.position, force), mode);
         }
 
-        public bool IsSleeping() => !isKinematic && velocity.sqrMagnitude < 0.005f && angularVelocity.sqrMagnitude < 0.005f;
+        /// <summary>How long the body has stayed nearly still while dynamic.</summary>
+        internal float still;
+        public bool IsSleeping() => !isKinematic && still >= 0.5f;
 
         internal IEnumerable<Collider> Colliders() =>
             gameObject.GetComponentsInChildren<Collider>().Where(c => c.Live && c.attachedRigidbody == this);
@@ -293,12 +295,13 @@ namespace UnityEngine
             var bodies = Engine.SceneObjects().Where(g => g.activeInHierarchy).SelectMany(g => g.GetComponents<Rigidbody>()).ToArray();
             foreach (Rigidbody rb in bodies)
             {
-                if (rb.isKinematic || rb.destroyed) continue;
+                if (rb.isKinematic || rb.destroyed) { rb.still = 0; continue; }
                 if (rb.useGravity) rb.velocity += gravity * dt;
                 if ((rb.constraints & RigidbodyConstraints.FreezePosition) == RigidbodyConstraints.FreezePosition) rb.velocity = Vector3.zero;
                 if ((rb.constraints & RigidbodyConstraints.FreezeRotation) == 0 && rb.angularVelocity != Vector3.zero)
                     rb.transform.rotation = Quaternion.Euler(rb.angularVelocity * Mathf.Rad2Deg * dt) * rb.transform.rotation;
                 Move(rb, rb.velocity * dt);
+                rb.still = rb.velocity.sqrMagnitude < 0.005f && rb.angularVelocity.sqrMagnitude < 0.005f ? rb.still + dt : 0;
             }
 
             var live = All().ToArray();
@@ -337,6 +340,16 @@ namespace UnityEngine
             Notify(m, "OnCollisionEnter", new Collision { collider = o, impulse = -v * rb.mass, relativeVelocity = -v, contacts = new[] { new ContactPoint { point = point } } });
         }
 
+        /// <summary>Whether a box moved from a to b goes further into o, along the axis where a overlaps o least.</summary>
+        static bool Deeper(Bounds a, Bounds b, Bounds o)
+        {
+            float Overlap(Bounds x, int k) => Math.Min(x.max[k], o.max[k]) - Math.Max(x.min[k], o.min[k]);
+            int axis = 0;
+            for (int k = 1; k < 3; k++)
+                if (Overlap(a, k) < Overlap(a, axis)) axis = k;
+            return Overlap(b, axis) > Overlap(a, axis) + 1e-5f;
+        }
+
         /// <summary>Moves a body in small steps; on meeting a solid collider it stops there.</summary>
         static void Move(Rigidbody rb, Vector3 delta)
         {
@@ -351,11 +364,15 @@ namespace UnityEngine
             for (int s = 0; s < steps; s++)
             {
                 Vector3 before = rb.transform.position;
+                Bounds[] start = mine.Select(m => m.bounds).ToArray();
                 rb.transform.position = before + delta / steps;
-                foreach (Collider m in mine)
+                for (int i = 0; i < mine.Length; i++)
                     foreach (Collider o in others)
                     {
-                        if (touching.Contains(o) || !m.bounds.Intersects(o.bounds)) continue;
+                        Collider m = mine[i];
+                        if (!m.bounds.Intersects(o.bounds)) continue;
+                        // A collider already touched only stops a step that goes further into it.
+                        if (touching.Contains(o) && !Deeper(start[i], m.bounds, o.bounds)) continue;
                         rb.transform.position = before;
                         if (contacts.Add((m, o))) Touch(rb, m, o);
                         rb.velocity = Vector3.zero;

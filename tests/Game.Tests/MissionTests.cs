@@ -168,6 +168,7 @@ public class MissionTests
         Load("Monde1", 1);
         FireWeapons pistol = TakeFromRack("RackRight");
         StateMachineAI robot = Spawn(Scenes.Assets.Robot, Floor(1) + new Vector3(0, 0, 10));
+        GameObject body = robot.gameObject;
         Aim(Rig.Right, robot.transform.Find("Torso").position);
         Wait(0.2f);
         int score = GlobalController.Score;
@@ -190,6 +191,9 @@ public class MissionTests
         Assert.False(pistol.GetComponent<LineRenderer>().enabled);
         Wait(1);
         Assert.Null(Find("ImpactEnemy(Clone)"));
+        // The body stays on the ground, comes to rest, dissolves and goes.
+        Assert.Equal(Floor(1).y, body.transform.position.y, 2);
+        Assert.True(Run(() => !body, 5));
 
         // Holding the trigger fires no more single shots; ReloadMax fills the magazine.
         OVRInput.RightHand.IndexTrigger = 1;
@@ -286,10 +290,15 @@ public class MissionTests
 
         StateMachineAI robot = Spawn(Scenes.Assets.Robot, Floor(1) + new Vector3(0, 0, 3));
         Transform torso = robot.transform.Find("Torso");
+        GameObject body = robot.gameObject;
         Rig.Right.transform.position = torso.position;
         Wait(0.1f);
         Assert.Null(torso.parent);
         Assert.False(robot);
+        Rig.Right.transform.localPosition = new Vector3(0.25f, 1.3f, 0.4f);
+        Wait(1);
+        Assert.Equal(Floor(1).y, body.transform.position.y, 2);
+        Assert.True(Run(() => !torso && !body, 5));
     }
 
     [Fact]
@@ -446,6 +455,9 @@ public class MissionTests
         Engine.Frame(Dt);
         Assert.Null(robot.transform.parent);
         Assert.True(robot.enabled);
+        // Let go alive, it stays alive.
+        Wait(4);
+        Assert.True(robot && !part.GetComponentInChildren<RobotDisappearShaderManager>().isDead);
 
         Transform torso = robot.transform.Find("Torso");
         torso.gameObject.SendMessage("OnJointBreak", 60f);

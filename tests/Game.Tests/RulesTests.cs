@@ -1,4 +1,5 @@
 // The rules and branches that the jobs rest on.
+using System.Linq;
 using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;
@@ -70,12 +71,16 @@ public class RulesTests
         GlobalController.Score = 5000;
         GlobalController.Shots = 4;
         GlobalController.MissedShots = 1;
+        // Three share first place; the ranks after them count all three.
+        foreach (var (id, name, points) in new[] { ("81", "Soren", 800000), ("82", "Wren", 800000), ("83", "Farah", 800000), ("84", "Ivo", 700000), ("85", "Lea", 600000), ("86", "Mo", 500000) })
+            PostScore(id, name, 3, points);
         Open("Monde1_EndLevel");
         Transform ui = Find("EndGameUI(Clone)").transform;
         Assert.Equal("Accuracy: 75%", Text(ui.GetChild(3).GetChild(0).GetChild(1)));
         Assert.Equal("Score: 5000", Text(ui.GetChild(3).GetChild(0).GetChild(2)));
         Assert.True(Answered(() => Object.FindObjectOfType<ScoreLine>() != null));
-        Assert.Contains(Object.FindObjectsOfType<ScoreLine>(), l => Text(l.transform.GetChild(0)).EndsWith(") Dana") && Text(l.transform.GetChild(1)) == "5000");
+        var lines = Object.FindObjectsOfType<ScoreLine>().Select(l => Text(l.transform.GetChild(0)) + " " + Text(l.transform.GetChild(1))).ToArray();
+        Assert.Equal(new[] { "1) Soren 800000", "1) Wren 800000", "1) Farah 800000", "4) Ivo 700000", "5) Lea 600000", "6) Mo 500000", "7) Dana 5000" }, lines.Take(7));
 
         Reset(3);
         GlobalController.Score = 10;
