@@ -41,10 +41,10 @@ public static class Scenes
         Engine.NameLayer(Map, "Map");
         if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable("PERSISTENT_DATA_PATH")))
             Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", saveFolder);
-        OVRInput.Connect();
         prefabs ??= MakePrefabs();
         if (installed) return;
         installed = true;
+        OVRInput.Connect();
         SceneManager.sceneLoaded += (scene, mode) =>
         {
             switch (scene.name)

@@ -8,38 +8,36 @@ using UnityEngine;
 public static class OVRInput
 {
     [Flags]
-    public enum Controller { None = 0, LTouch = 1, RTouch = 2, Touch = LTouch | RTouch, Active = 0x40000000, All = ~None }
+    public enum Controller { None = 0, LTouch = 1, RTouch = 2, Active = 0x40000000 }
 
     [Flags]
     public enum Button
     {
-        None = 0, One = 1, Two = 2, Three = 4, Four = 8,
-        PrimaryIndexTrigger = 0x10, PrimaryHandTrigger = 0x20, PrimaryThumbstick = 0x40,
-        SecondaryIndexTrigger = 0x100, SecondaryHandTrigger = 0x200, SecondaryThumbstick = 0x400,
-        Any = ~None
+        PrimaryIndexTrigger = 0x10, PrimaryHandTrigger = 0x20, SecondaryIndexTrigger = 0x100, SecondaryHandTrigger = 0x200,
+        Any = ~0
     }
 
     [Flags]
-    public enum RawButton { None = 0, A = 1, B = 2, X = 4, Y = 8, LIndexTrigger = 0x10, LHandTrigger = 0x20, RIndexTrigger = 0x100, RHandTrigger = 0x200 }
+    public enum RawButton { LIndexTrigger = 0x10, RIndexTrigger = 0x100 }
 
     public enum RawAxis1D { LIndexTrigger, LHandTrigger, RIndexTrigger, RHandTrigger }
-    public enum RawTouch { A, B, X, Y, LThumbRest, LThumbstick, RThumbRest, RThumbstick }
-    public enum Touch { PrimaryThumbstick, SecondaryThumbstick }
-    public enum Axis2D { PrimaryThumbstick, SecondaryThumbstick }
+    public enum RawTouch { A, X, LThumbRest, LThumbstick, RThumbRest, RThumbstick }
+    public enum Touch { SecondaryThumbstick }
+    public enum Axis2D { SecondaryThumbstick }
 
     /// <summary>A hand controller's raw state, as the host sets it.</summary>
     public class HandState
     {
         public float IndexTrigger, HandTrigger;
-        public bool ButtonOne, ButtonTwo, ThumbstickClick;
-        public bool ButtonOneTouch, ButtonTwoTouch, ThumbRestTouch, ThumbstickTouch;
+        public bool ButtonOne;
+        public bool ButtonOneTouch, ThumbRestTouch, ThumbstickTouch;
         public Vector2 Thumbstick;
         public Vector3 Velocity, AngularVelocity;
 
         internal HandState Copy() => (HandState)MemberwiseClone();
         internal bool Index => IndexTrigger >= 0.5f;
         internal bool Grip => HandTrigger >= 0.5f;
-        internal bool AnyButton => Index || Grip || ButtonOne || ButtonTwo || ThumbstickClick;
+        internal bool AnyButton => Index || Grip || ButtonOne;
     }
 
     public static HandState LeftHand { get; private set; } = new HandState();
@@ -47,7 +45,8 @@ public static class OVRInput
     static HandState[] now = { new HandState(), new HandState() }, before = { new HandState(), new HandState() };
     static readonly Dictionary<Controller, (float frequency, float amplitude)> vibration = new Dictionary<Controller, (float, float)>();
 
-    static OVRInput()
+    /// <summary>Has the engine sample the device each frame and clear it on a reset; called once.</summary>
+    public static void Connect()
     {
         Engine.InputSampling += () =>
         {
@@ -64,9 +63,6 @@ public static class OVRInput
         };
     }
 
-    /// <summary>Makes sure the device is sampled from the first frame on (stand-in).</summary>
-    public static void Connect() { }
-
     static bool Has(Controller filter, int hand) =>
         (filter & (Controller.Active | (hand == 0 ? Controller.LTouch : Controller.RTouch))) != 0;
 
@@ -76,21 +72,12 @@ public static class OVRInput
         if (b == Button.Any) return (l && s[0].AnyButton) || (r && s[1].AnyButton);
         return (b.HasFlag(Button.PrimaryIndexTrigger) && l && s[0].Index)
             || (b.HasFlag(Button.PrimaryHandTrigger) && l && s[0].Grip)
-            || (b.HasFlag(Button.PrimaryThumbstick) && l && s[0].ThumbstickClick)
             || (b.HasFlag(Button.SecondaryIndexTrigger) && r && s[1].Index)
-            || (b.HasFlag(Button.SecondaryHandTrigger) && r && s[1].Grip)
-            || (b.HasFlag(Button.SecondaryThumbstick) && r && s[1].ThumbstickClick)
-            || (b.HasFlag(Button.One) && ((r && s[1].ButtonOne) || (!r && l && s[0].ButtonOne)))
-            || (b.HasFlag(Button.Two) && ((r && s[1].ButtonTwo) || (!r && l && s[0].ButtonTwo)))
-            || (b.HasFlag(Button.Three) && l && s[0].ButtonOne)
-            || (b.HasFlag(Button.Four) && l && s[0].ButtonTwo);
+            || (b.HasFlag(Button.SecondaryHandTrigger) && r && s[1].Grip);
     }
 
     static bool Pressed(HandState[] s, RawButton b, Controller c) =>
-        (b.HasFlag(RawButton.A) && Has(c, 1) && s[1].ButtonOne) || (b.HasFlag(RawButton.B) && Has(c, 1) && s[1].ButtonTwo)
-        || (b.HasFlag(RawButton.X) && Has(c, 0) && s[0].ButtonOne) || (b.HasFlag(RawButton.Y) && Has(c, 0) && s[0].ButtonTwo)
-        || (b.HasFlag(RawButton.LIndexTrigger) && Has(c, 0) && s[0].Index) || (b.HasFlag(RawButton.LHandTrigger) && Has(c, 0) && s[0].Grip)
-        || (b.HasFlag(RawButton.RIndexTrigger) && Has(c, 1) && s[1].Index) || (b.HasFlag(RawButton.RHandTrigger) && Has(c, 1) && s[1].Grip);
+        (b.HasFlag(RawButton.LIndexTrigger) && Has(c, 0) && s[0].Index) || (b.HasFlag(RawButton.RIndexTrigger) && Has(c, 1) && s[1].Index);
 
     public static bool Get(Button b, Controller c = Controller.Active) => Pressed(now, b, c);
     public static bool GetDown(Button b, Controller c = Controller.Active) => Pressed(now, b, c) && !Pressed(before, b, c);
@@ -113,9 +100,7 @@ public static class OVRInput
         switch (t)
         {
             case RawTouch.A: return Has(c, 1) && now[1].ButtonOneTouch;
-            case RawTouch.B: return Has(c, 1) && now[1].ButtonTwoTouch;
             case RawTouch.X: return Has(c, 0) && now[0].ButtonOneTouch;
-            case RawTouch.Y: return Has(c, 0) && now[0].ButtonTwoTouch;
             case RawTouch.LThumbRest: return Has(c, 0) && now[0].ThumbRestTouch;
             case RawTouch.LThumbstick: return Has(c, 0) && now[0].ThumbstickTouch;
             case RawTouch.RThumbRest: return Has(c, 1) && now[1].ThumbRestTouch;
@@ -123,11 +108,9 @@ public static class OVRInput
         }
     }
 
-    public static bool Get(Touch t, Controller c = Controller.Active) =>
-        t == Touch.PrimaryThumbstick ? Has(c, 0) && now[0].ThumbstickTouch : Has(c, 1) && now[1].ThumbstickTouch;
+    public static bool Get(Touch t, Controller c = Controller.Active) => Has(c, 1) && now[1].ThumbstickTouch;
 
-    public static Vector2 Get(Axis2D a, Controller c = Controller.Active) =>
-        a == Axis2D.PrimaryThumbstick ? (Has(c, 0) ? now[0].Thumbstick : default) : (Has(c, 1) ? now[1].Thumbstick : default);
+    public static Vector2 Get(Axis2D a, Controller c = Controller.Active) => Has(c, 1) ? now[1].Thumbstick : default;
 
     static HandState Of(Controller c) => c == Controller.LTouch ? now[0] : now[1];
     public static Vector3 GetLocalControllerVelocity(Controller c) => Of(c).Velocity;

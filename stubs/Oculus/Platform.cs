@@ -11,10 +11,8 @@ namespace Oculus.Platform
         public static void Initialize(string appId = null) => initialized = true;
     }
 
-    public class Error
-    {
-        public string Message { get; internal set; }
-    }
+    /// <summary>A failed request (not signed in, or the platform not initialised).</summary>
+    internal class Error { }
 
     public class Message<T>
     {
@@ -60,9 +58,9 @@ namespace Oculus.Platform
             var request = new Request<Models.User>(next++);
             string id = Environment.GetEnvironmentVariable("OCULUS_ID"), name = Environment.GetEnvironmentVariable("OCULUS_NAME");
             if (!Core.initialized)
-                request.Complete(new Message<Models.User> { Error = new Error { Message = "Platform not initialized." } });
+                request.Complete(new Message<Models.User> { Error = new Error() });
             else if (!ulong.TryParse(id, out ulong userId) || string.IsNullOrEmpty(name))
-                request.Complete(new Message<Models.User> { Error = new Error { Message = "No user is signed in." } });
+                request.Complete(new Message<Models.User> { Error = new Error() });
             else
                 request.Complete(new Message<Models.User> { Data = new Models.User { ID = userId, OculusID = name } });
             return request;

@@ -49,7 +49,6 @@ namespace UnityEngine
         internal bool isPrefab;
         Transform transformRef;
 
-        public GameObject() : this("New Game Object") { }
         public GameObject(string name) : this(name, new Type[0]) { }
         public GameObject(string name, params Type[] types)
         {
@@ -67,8 +66,8 @@ namespace UnityEngine
         public int layer { get; set; }
         public string tag { get; set; } = "Untagged";
         public bool activeSelf => activeSelfFlag;
-        public bool activeInHierarchy => activeSelfFlag && !destroyed && (transform.parent is null || transform.parent.gameObject.activeInHierarchy);
-        public bool CompareTag(string t) => tag == t;
+        internal bool activeInHierarchy => activeSelfFlag && !destroyed && (transform.parent is null || transform.parent.gameObject.activeInHierarchy);
+        internal bool CompareTag(string t) => tag == t;
 
         public void SetActive(bool value)
         {
@@ -130,13 +129,11 @@ namespace UnityEngine
         public Transform transform => owner?.transform;
         public override string name { get => owner.name; set => owner.name = value; }
         public string tag { get => owner.tag; set => owner.tag = value; }
-        public Component GetComponent(Type type) => owner.GetComponent(type);
         public T GetComponent<T>() => owner.GetComponent<T>();
         public T[] GetComponents<T>() => owner.GetComponents<T>();
         public T GetComponentInChildren<T>(bool includeInactive = false) => owner.GetComponentInChildren<T>(includeInactive);
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => owner.GetComponentsInChildren<T>(includeInactive);
         public T GetComponentInParent<T>() => owner.GetComponentInParent<T>();
-        public void SendMessage(string methodName, object value = null) => owner.SendMessage(methodName, value);
     }
 
     public class Behaviour : Component
@@ -162,7 +159,6 @@ namespace UnityEngine
         public Coroutine StartCoroutine(string methodName, object value = null) =>
             Engine.StartCoroutine(this, (IEnumerator)Engine.Call(this, methodName, value == null ? new object[0] : new[] { value }), methodName);
         public void StopCoroutine(string methodName) => Engine.StopCoroutines(this, methodName);
-        public void StopCoroutine(Coroutine routine) { if (routine != null) routine.stopped = true; }
         public void StopAllCoroutines() => Engine.StopCoroutines(this, null);
         public void Invoke(string methodName, float time) => Engine.Invoke(this, methodName, time);
     }
@@ -192,7 +188,7 @@ namespace UnityEngine
     public class AsyncOperation : YieldInstruction
     {
         internal Func<bool> check;
-        public bool isDone => check == null || check();
+        internal bool isDone => check == null || check();
     }
 
     [AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }
@@ -203,7 +199,7 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
     public sealed class RequireComponent : Attribute
     {
-        public Type m_Type0;
+        internal Type m_Type0;
         public RequireComponent(Type requiredComponent) { m_Type0 = requiredComponent; }
     }
 }

@@ -7,9 +7,9 @@ using System.Linq;
 
 namespace UnityEngine
 {
-    public enum QueryTriggerInteraction { UseGlobal, Ignore, Collide }
-    public enum ForceMode { Force, Acceleration, Impulse, VelocityChange }
-    public enum CollisionDetectionMode { Discrete, Continuous, ContinuousDynamic, ContinuousSpeculative }
+    public enum QueryTriggerInteraction { UseGlobal, Ignore }
+    public enum ForceMode { Impulse }
+    public enum CollisionDetectionMode { Discrete, ContinuousDynamic }
     [Flags]
     public enum RigidbodyConstraints
     {
@@ -28,12 +28,12 @@ namespace UnityEngine
     public struct RaycastHit
     {
         public Vector3 point, normal;
-        public float distance;
+        internal float distance;
         public Collider collider;
         public Transform transform => collider == null ? null : collider.attachedRigidbody != null ? collider.attachedRigidbody.transform : collider.transform;
     }
 
-    public struct Bounds
+    internal struct Bounds
     {
         public Vector3 min, max;
         public Bounds(Vector3 center, Vector3 size) { min = center - size / 2; max = center + size / 2; }
@@ -47,7 +47,7 @@ namespace UnityEngine
     {
         internal static readonly Dictionary<int, string> names = new Dictionary<int, string>
         { [0] = "Default", [1] = "TransparentFX", [2] = "Ignore Raycast", [4] = "Water", [5] = "UI" };
-        public int value;
+        internal int value;
         public static implicit operator int(LayerMask m) => m.value;
         public static implicit operator LayerMask(int v) => new LayerMask { value = v };
         public static int NameToLayer(string name) => names.Where(kv => kv.Value == name).Select(kv => kv.Key).DefaultIfEmpty(-1).First();
@@ -61,14 +61,14 @@ namespace UnityEngine
         public bool enabled { get => enabledFlag; set => enabledFlag = value; }
         public bool isTrigger { get; set; }
         public Vector3 center { get; set; }
-        public Rigidbody attachedRigidbody => gameObject.GetComponentInParent<Rigidbody>();
+        internal Rigidbody attachedRigidbody => gameObject.GetComponentInParent<Rigidbody>();
         internal bool Live => enabledFlag && !destroyed && gameObject.activeInHierarchy;
 
         internal abstract Bounds LocalBounds { get; }
         /// <summary>Ray in local space (direction not normalised); returns the ray parameter or -1.</summary>
         internal abstract float LocalRay(Vector3 o, Vector3 d, out Vector3 normal);
 
-        public Bounds bounds
+        internal Bounds bounds
         {
             get
             {
@@ -197,7 +197,7 @@ namespace UnityEngine
     public class Rigidbody : Component
     {
         public Vector3 velocity { get; set; }
-        public Vector3 angularVelocity { get; set; }
+        internal Vector3 angularVelocity { get; set; }
         public bool isKinematic { get; set; }
         public bool useGravity { get; set; } = true;
         public bool detectCollisions { get; set; } = true;
@@ -205,21 +205,11 @@ namespace UnityEngine
         public RigidbodyConstraints constraints { get; set; }
         public CollisionDetectionMode collisionDetectionMode { get; set; }
 
-        public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force)
-        {
-            switch (mode)
-            {
-                case ForceMode.Impulse: velocity += force / mass; break;
-                case ForceMode.VelocityChange: velocity += force; break;
-                case ForceMode.Acceleration: velocity += force * Time.fixedDeltaTime; break;
-                default: velocity += force / mass * Time.fixedDeltaTime; break;
-            }
-        }
+        public void AddForce(Vector3 force, ForceMode mode) => velocity += force / mass;
 
-        public void AddTorque(Vector3 torque, ForceMode mode = ForceMode.Force) =>
-            angularVelocity += mode == ForceMode.Impulse || mode == ForceMode.VelocityChange ? torque / mass : torque / mass * Time.fixedDeltaTime;
+        public void AddTorque(Vector3 torque, ForceMode mode) => angularVelocity += torque / mass;
 
-        public void AddForceAtPosition(Vector3 force, Vector3 position, ForceMode mode = ForceMode.Force)
+        public void AddForceAtPosition(Vector3 force, Vector3 position, ForceMode mode)
         {
             AddForce(force, mode);
             AddTorque(Vector3.Cross(position - transform.position, force), mode);
@@ -241,22 +231,20 @@ namespace UnityEngine
 
     public struct ContactPoint
     {
-        public Vector3 point, normal;
+        public Vector3 point;
     }
 
     public class Collision
     {
         public Collider collider { get; internal set; }
         public Transform transform => collider.attachedRigidbody != null ? collider.attachedRigidbody.transform : collider.transform;
-        public GameObject gameObject => collider.gameObject;
         public Vector3 impulse { get; internal set; }
-        public Vector3 relativeVelocity { get; internal set; }
         public ContactPoint[] contacts { get; internal set; }
     }
 
     public static class Physics
     {
-        public const int DefaultRaycastLayers = ~4;
+        internal const int DefaultRaycastLayers = ~4;
         static readonly Vector3 gravity = new Vector3(0, -9.81f, 0);
         internal static readonly HashSet<(Collider, Collider)> contacts = new HashSet<(Collider, Collider)>();
 
@@ -336,8 +324,8 @@ namespace UnityEngine
         {
             Vector3 point = o.bounds.ClosestPoint(m.bounds.center);
             Vector3 v = rb.velocity;
-            Notify(o, "OnCollisionEnter", new Collision { collider = m, impulse = v * rb.mass, relativeVelocity = v, contacts = new[] { new ContactPoint { point = point } } });
-            Notify(m, "OnCollisionEnter", new Collision { collider = o, impulse = -v * rb.mass, relativeVelocity = -v, contacts = new[] { new ContactPoint { point = point } } });
+            Notify(o, "OnCollisionEnter", new Collision { collider = m, impulse = v * rb.mass, contacts = new[] { new ContactPoint { point = point } } });
+            Notify(m, "OnCollisionEnter", new Collision { collider = o, impulse = -v * rb.mass, contacts = new[] { new ContactPoint { point = point } } });
         }
 
         /// <summary>Whether a box moved from a to b goes further into o, along the axis where a overlaps o least.</summary>

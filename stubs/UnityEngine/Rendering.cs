@@ -10,7 +10,6 @@ namespace UnityEngine
 {
     public class Shader : Object
     {
-        public Shader() { }
         public Shader(string name) { this.name = name; }
     }
 
@@ -24,7 +23,7 @@ namespace UnityEngine
     public class Avatar : Object { }
     public class AvatarMask : Object { }
 
-    public enum RenderTextureFormat { ARGB32, Default, R8 }
+    public enum RenderTextureFormat { Default, R8 }
 
     public class RenderTexture : Texture
     {
@@ -33,7 +32,7 @@ namespace UnityEngine
         /// <summary>What was last copied in.</summary>
         public Texture blitSource { get; internal set; }
 
-        public RenderTexture(int width, int height, int depth = 0, RenderTextureFormat format = RenderTextureFormat.Default)
+        internal RenderTexture(int width, int height, int depth = 0, RenderTextureFormat format = RenderTextureFormat.Default)
         {
             this.width = width;
             this.height = height;
@@ -71,7 +70,7 @@ namespace UnityEngine
         public Color color { get; set; } = Color.white;
 
         public Material(Shader shader) { this.shader = shader; name = shader?.name ?? ""; }
-        public Material(Material source)
+        internal Material(Material source)
         {
             shader = source.shader;
             color = source.color;
@@ -116,7 +115,6 @@ namespace UnityEngine
         public float startWidth { get; set; } = 1f;
         public float endWidth { get; set; } = 1f;
         public Color startColor { get; set; } = Color.white;
-        public Color endColor { get; set; } = Color.white;
         public int positionCount
         {
             get => positions.Count;
@@ -128,7 +126,7 @@ namespace UnityEngine
             positions[index] = p;
         }
         public Vector3 GetPosition(int index) => positions[index];
-        public void SetColors(Color start, Color end) { startColor = start; endColor = end; }
+        public void SetColors(Color start, Color end) => startColor = start;
     }
 
     public class ParticleSystem : Component
@@ -139,7 +137,7 @@ namespace UnityEngine
         public void Emit(int count) => emitted += count;
     }
 
-    public enum CameraClearFlags { Skybox = 1, SolidColor = 2, Depth = 3, Nothing = 4 }
+    public enum CameraClearFlags { Skybox = 1, SolidColor = 2 }
 
     public class Camera : Behaviour
     {
@@ -176,7 +174,7 @@ namespace UnityEngine
         }
     }
 
-    public enum LightType { Spot, Directional, Point, Area }
+    public enum LightType { Spot, Directional, Point }
 
     public class Light : Behaviour
     {
@@ -240,13 +238,11 @@ namespace UnityEngine
         public bool GetBool(string n) => bools.TryGetValue(n, out bool b) && b;
         public void SetBool(string n, bool v) => bools[n] = v;
         public void SetInteger(string n, int v) => ints[n] = v;
-        public float GetFloat(string n) => floats.TryGetValue(n, out float f) ? f : 0f;
         public void SetFloat(string n, float v) => floats[n] = v;
         public void SetTrigger(string n) { bools[n] = true; stateTime = 0; }
         public void ResetTrigger(string n) => bools[n] = false;
         public float GetLayerWeight(int layer) => weights.TryGetValue(layer, out float w) ? w : layer == 0 ? 1 : 0;
         public void SetLayerWeight(int layer, float w) => weights[layer] = w;
-        public void Play(string stateName) { state = stateName; stateTime = 0; }
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layer) => new AnimatorStateInfo { state = state, normalizedTime = stateTime };
         public bool IsInTransition(int layer) => false;
         void IFrameUpdated.FrameUpdate() => stateTime += Time.deltaTime;
@@ -255,10 +251,8 @@ namespace UnityEngine
     public class AudioClip : Object
     {
         public float length { get; private set; }
-        public int samples { get; private set; }
-        public int frequency { get; private set; }
         public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream) =>
-            new AudioClip { name = name, samples = lengthSamples, frequency = frequency, length = (float)lengthSamples / frequency };
+            new AudioClip { name = name, length = (float)lengthSamples / frequency };
     }
 
     public class AudioSource : Behaviour, IFrameUpdated
@@ -267,7 +261,7 @@ namespace UnityEngine
         public AudioClip clip { get; set; }
         public float volume { get; set; } = 1f;
         public bool loop { get; set; }
-        public float time { get; set; }
+        float time;
         public bool isPlaying => playing && !paused;
 
         public void Play()

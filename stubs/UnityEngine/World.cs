@@ -46,7 +46,6 @@ namespace UnityEngine.Events
     {
         readonly List<UnityAction> listeners = new List<UnityAction>();
         public void AddListener(UnityAction call) => listeners.Add(call);
-        public void RemoveListener(UnityAction call) => listeners.Remove(call);
         public void Invoke() { foreach (UnityAction a in listeners.ToArray()) a(); }
     }
 }
@@ -140,7 +139,6 @@ namespace UnityEngine.AI
     public struct NavMeshHit
     {
         public Vector3 position { get; set; }
-        public float distance { get; set; }
         public bool hit { get; set; }
     }
 
@@ -170,7 +168,7 @@ namespace UnityEngine.AI
                 if (d <= maxDistance && d < best)
                 {
                     best = d;
-                    hit = new NavMeshHit { position = p, distance = d, hit = true };
+                    hit = new NavMeshHit { position = p, hit = true };
                 }
             }
             return hit.hit;
@@ -216,11 +214,7 @@ namespace UnityEngine.AI
         public Vector3 velocity { get; private set; }
         bool hasPath => next < corners.Length;
 
-        public Vector3 destination
-        {
-            get => corners.Length > 0 ? corners[corners.Length - 1] : transform.position;
-            set => SetDestination(value);
-        }
+        public Vector3 destination => corners.Length > 0 ? corners[corners.Length - 1] : transform.position;
 
         public float remainingDistance
         {
@@ -244,12 +238,6 @@ namespace UnityEngine.AI
             corners = path.corners.ToArray();
             next = corners.Length > 1 ? 1 : corners.Length;
             return corners.Length > 0;
-        }
-
-        public bool SetDestination(Vector3 target)
-        {
-            var path = new NavMeshPath();
-            return CalculatePath(target, path) && SetPath(path);
         }
 
         void IFrameUpdated.FrameUpdate()
@@ -277,7 +265,6 @@ namespace UnityEngine.PostProcessing
         [Serializable]
         public struct Settings
         {
-            public float intensity;
         }
     }
 }
@@ -305,15 +292,12 @@ namespace UnityEngine.Networking
         readonly Dictionary<string, string> headers = new Dictionary<string, string>();
         Task task;
 
-        public string url { get; set; }
-        public string method { get; set; }
+        readonly string url, method;
         public UploadHandler uploadHandler { get; set; }
         public DownloadHandler downloadHandler { get; set; }
-        public long responseCode { get; private set; }
         public string error { get; private set; }
         public bool isNetworkError { get; private set; }
         public bool isHttpError { get; private set; }
-        public bool isDone => task != null && task.IsCompleted;
 
         public UnityWebRequest(string url, string method)
         {
@@ -339,7 +323,7 @@ namespace UnityEngine.Networking
                     if (!request.Headers.TryAddWithoutValidation(h.Key, h.Value) && request.Content != null)
                         request.Content.Headers.TryAddWithoutValidation(h.Key, h.Value);
                 using HttpResponseMessage response = await client.SendAsync(request).ConfigureAwait(false);
-                responseCode = (long)response.StatusCode;
+                long responseCode = (long)response.StatusCode;
                 byte[] body = await response.Content.ReadAsByteArrayAsync().ConfigureAwait(false);
                 if (downloadHandler != null) downloadHandler.bytes = body;
                 if (responseCode >= 400)

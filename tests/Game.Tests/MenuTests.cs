@@ -266,10 +266,10 @@ public class MenuTests
         SaveLoadClass.SaveStatistics();
         Assert.Equal(stats, Saved("saveStatistics.hbep"));
 
-        SettingsManager.GetSettings = new Settings();
+        Settings settings = SettingsManager.GetSettings = new Settings();
         SaveLoadClass.SaveSettings();
         SaveLoadClass.LoadSettings();
-        Assert.NotNull(SettingsManager.GetSettings);
+        Assert.NotSame(settings, SettingsManager.GetSettings);
 
         WeaponsManager.GetWeaponsOnBelt.LeftWeapon.SetWeapon(WeaponsType.SHOTGUN);
         SaveLoadClass.SaveWeapons();
@@ -296,7 +296,7 @@ public class MenuTests
         StatisticsManager.GetStats = null;
         WeaponsManager.GetWeaponsOnBelt = null;
         Open("Menu");
-        Assert.Equal(stats, Saved("saveStatistics.hbep"));
+        Assert.Equal(stats, WorldTests.Bytes(StatisticsManager.GetStats));
         Assert.Equal(WeaponsType.AR, WeaponsManager.GetWeaponsOnBelt.RightWeapon.GetWeapon());
         Assert.False(WeaponsManager.notLoaded);
     }

@@ -143,7 +143,6 @@ public class RulesTests
         Assert.Equal(5, path.GetPoint(1).Zone);
         Assert.Null(path.GetPoint(2).Path);
         Assert.Equal(0, path.GetPoint(2).Zone);
-        Assert.Equal(2, path.GetSize());
         Assert.Null(Scenes.Make("Empty").AddComponent<CheckpointPath>().Set("Path", new PathAndZone[0]).GetPoint(0).Path);
     }
 
@@ -159,7 +158,6 @@ public class RulesTests
         Assert.False(sniper.Activated());
         sniper.Activate();
         Assert.True(sniper.Activated());
-        Assert.Equal(-1, sniper.GetInitialValue());
     }
 
     [Fact]

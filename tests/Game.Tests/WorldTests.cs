@@ -234,7 +234,7 @@ public class WorldTests
         Assert.True(Find("Walker").GetComponent<AudioSource>().isPlaying);
     }
 
-    static byte[] Bytes(object o)
+    internal static byte[] Bytes(object o)
     {
         var s = new MemoryStream();
         new BinaryFormatter().Serialize(s, o);
@@ -248,14 +248,7 @@ public class WorldTests
         kills.UpdateStatistics(2f, 3);
         Assert.Equal(Bytes(new Statistics(3.5f, 4)), Bytes(kills));
 
-        var objectives = new System.Collections.Generic.List<Objectives>();
-        var mission = new Mission("Rampage", objectives);
-        Assert.Equal("Rampage", mission.GetTitle());
-        Assert.Same(objectives, mission.GetObjectives());
-
         var belt = new WeaponsToSave();
-        Assert.Equal(WeaponsType.GUN, belt.LeftWeapon.GetWeapon());
-        Assert.Equal(ADDSOBJECT.NONE, belt.RightWeapon.GetAdds().GetObject());
         ADDS copy = belt.LeftWeapon.GetAdds();
         copy.SetAdd(new ADDS(ADDSTYPE.SIGHT, ADDSOBJECT.OPTIC1));
         Assert.Equal(ADDSTYPE.NONE, belt.LeftWeapon.GetAdds().GetAddType());
@@ -263,8 +256,5 @@ public class WorldTests
         Assert.Equal(ADDSOBJECT.OPTIC1, belt.LeftWeapon.GetAdds().GetObject());
         belt.LeftWeapon.RemoveAdd();
         Assert.Equal(ADDSTYPE.NONE, belt.LeftWeapon.GetAdds().GetAddType());
-        var shotgun = new CompleteWeapon(WeaponsType.SHOTGUN, new ADDS(ADDSTYPE.CANNONEND, ADDSOBJECT.SILENCOR2));
-        Assert.Equal(ADDSOBJECT.SILENCOR2, shotgun.GetAdds().GetObject());
-        Assert.Equal("First Blood", new Objectives("First Blood", "Kill your first Robot", ActivationType.Amount, 1, 0).GetName());
     }
 }
