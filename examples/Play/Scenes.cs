@@ -418,7 +418,10 @@ public static class Scenes
         }
         Add<SoundManager>(sound).album = album.ToArray();
 
-        GameObject translate = Make("TranslateController", null, new Vector3(0, 2.2f, 2));
+        // On the wall at the player's left, reading along world z: MP3Translator moves the copies
+        // along world z and puts a wrapped copy back at world z = width / 7.5.
+        GameObject translate = Make("TranslateController", null, new Vector3(-1.5f, 2.2f, 0));
+        translate.transform.rotation = Quaternion.Euler(0, -90, 0);
         Label("Title1", translate.transform);
         Label("Title2", translate.transform);
         Add<MP3Translator>(translate).Set("VitesseTranslate", 0.01f);
@@ -510,7 +513,28 @@ public static class Scenes
 
     public static void BuildMonde1()
     {
+        // Holders near mission 1's start, made before the rig and their items after it, so a hand
+        // sees a held item between the holder racking it and the item settling again. A settling
+        // item needs its holder to have a parent.
+        Vector3 near = MissionStarts[0];
+        GameObject holster = Make("Holster", Make("HolsterWall", null, near + new Vector3(2, 0, 0)).transform, new Vector3(0, 0.2f, 0));
+        Add<SphereCollider>(holster).isTrigger = true;
+        Add<Rack>(holster);
+        GameObject stand = Make("UpgradeStand", null, near + new Vector3(-2, 0.2f, 0));
+        Add<BoxCollider>(stand).isTrigger = true;
+        foreach (ADDSTYPE type in new[] { ADDSTYPE.SIGHT, ADDSTYPE.SIDE, ADDSTYPE.CANNONEND, ADDSTYPE.MAGS })
+            Add<RackByAdds>(Make(type + "Rack", stand.transform)).Set("type", type);
+        Add<UpgradeGrabber>(stand);
+        GameObject pedestal = Make("Pedestal", Make("PedestalBase", null, near + new Vector3(-2, 0, 2)).transform, new Vector3(0, 0.2f, 0));
+        Add<RackByTakable>(pedestal);
+        GameObject track = Make("Track");
+        var trackPoints = new List<GameObject>();
+        for (int i = 0; i < 4; i++)
+            trackPoints.Add(Make("Waypoint" + i, track.transform, near + new Vector3(i % 3 == 0 ? -6 : 6, -0.8f, i < 2 ? 12 : 20)));
+        Add<WaypointTracks>(track).Set("PointPath", trackPoints.ToArray());
+
         Rig rig = MissionRig = BuildRig(false);
+        UnityEngine.Object.Instantiate(prefabs.Katana, pedestal.transform);
         Transform head = rig.Head.transform;
         rig.Head.layer = PlayerLayer;
         Add<SphereCollider>(rig.Head).radius = 0.15f;
@@ -554,7 +578,10 @@ public static class Scenes
         GameObject iconsAnchor = Make("IconAnchor", rig.RackSpace.transform);
         GameObject icons = Make("PCIcons", rig.RackSpace.transform, new Vector3(0, 1, 0.5f));
         Add<PCScript>(Make("PC", rig.RackSpace.transform)).Set("Icons", icons).Set("IconAncre", iconsAnchor);
-        Add<HexagonController>(Make("Hexagon", head)).Set("DamagedTrianglePrefab", prefabs.DamagedTriangle.GetComponent<DamagedTriangle>());
+        // Turned half a turn about the view axis: DamagedTriangle negates the marker's x and y.
+        GameObject hexagon = Make("Hexagon", head);
+        hexagon.transform.localRotation = Quaternion.Euler(0, 0, 180);
+        Add<HexagonController>(hexagon).Set("DamagedTrianglePrefab", prefabs.DamagedTriangle.GetComponent<DamagedTriangle>());
 
         GameObject mult = Make("Multiplier", hud.transform);
         Add<UIMultiplier>(mult).Set("multiplierText", Label("Count", mult.transform)).Set("XText", Label("X", mult.transform, "x"))
@@ -596,11 +623,15 @@ public static class Scenes
         TutoScript tt = Add<TutoScript>(tuto).Set("tutoObject", tuto.transform.GetChild(0).gameObject);
         Add<IngameController>(Make("IngameController")).Set("tt", tt);
 
+        // The mission's opening: from the player's start a few steps along the mission's path.
         GameObject cinematic = Make("Cinematic");
         var stops = new DeplacementPlayer.POS_PLAYER[2];
+        Vector3 from = MissionStarts[Math.Clamp(MissionsManager.activeMission, 1, 3) - 1];
         for (int i = 0; i < 2; i++)
-            stops[i] = new DeplacementPlayer.POS_PLAYER { Objet = Make("CinematicPoint" + i, cinematic.transform, MissionStarts[0] + new Vector3(0, 0, 3 * i)), timer = 1 };
-        Add<DeplacementPlayer>(cinematic).Set("Player", rig.Root).Set("ImageFondu", Picture("Fondu", head)).Positions = stops;
+            stops[i] = new DeplacementPlayer.POS_PLAYER { Objet = Make("CinematicPoint" + i, cinematic.transform, from + new Vector3(0, 0, 3 * i)), timer = 1 };
+        DeplacementPlayer opening = Add<DeplacementPlayer>(cinematic).Set("Player", rig.Root).Set("ImageFondu", Picture("Fondu", head));
+        opening.Positions = stops;
+        opening.lacementCinematique = true;
 
         // The three missions' grounds, navmeshes, checkpoints and enemy spawners.
         GameObject paths = Make("Paths");

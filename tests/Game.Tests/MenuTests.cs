@@ -187,6 +187,8 @@ public class MenuTests
         float z = title.position.z;
         Engine.Frame(Dt);
         Assert.Equal(z - 0.01f, title.position.z, 4);
+        // It scrolls to the left of the player facing it, and wraps back behind the other copy.
+        Assert.True(Run(() => title.position.z > z, 15));
 
         // Back from mission 2, the next song follows the one that plays.
         Load("Menu", 2);

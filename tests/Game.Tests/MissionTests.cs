@@ -115,6 +115,9 @@ public class MissionTests
     public void HandsTargetGrabHoldAndThrow()
     {
         Load("Monde1", 1);
+        // The hands at rest are not in the katana's reach.
+        Wait(0.1f);
+        Assert.NotEqual(Scenes.OutlinedObjects, Find("RackKatana").transform.GetChild(0).gameObject.layer);
         Transform pistol = Find("RackLeft").transform.GetChild(0);
         Rig.Left.transform.position = pistol.position;
         Wait(0.05f);
@@ -305,43 +308,38 @@ public class MissionTests
     public void HolstersKeepTheirItems()
     {
         Load("Monde1", 1);
-        GameObject holster = Scenes.Make("Holster", Scenes.Make("Wall").transform, Start(1) + new Vector3(2, 1, 0));
-        holster.AddComponent<SphereCollider>().isTrigger = true;
-        Rack rack = holster.AddComponent<Rack>();
+        GameObject holster = Find("Holster");
+        Rack rack = holster.GetComponent<Rack>();
         GameObject pistol = Object.Instantiate(Scenes.Assets.Pistol, holster.transform.position + new Vector3(0.1f, 0, 0), Quaternion.identity);
-        Wait(0.1f);
+        Assert.True(Run(() => pistol.GetComponent<Weapons>().Statetakable == TakableState.Taked, 3));
         Assert.Equal(holster.transform, pistol.transform.parent);
         Assert.Equal(pistol.GetComponent<Weapons>(), rack.EquippedWeapon);
         Assert.True(Grab(Rig.Right, pistol.transform));
         Engine.Frame(Dt);
         Assert.Null(rack.EquippedWeapon);
+        Assert.Equal(Rig.Right.transform.Find("TakenPos"), pistol.transform.parent);
 
-        GameObject stand = Scenes.Make("Stand", null, Start(1) + new Vector3(-2, 1, 0));
-        GameObject sight = Scenes.Make("SightRack", stand.transform);
-        sight.AddComponent<RackByAdds>().Set("type", ADDSTYPE.SIGHT);
-        GameObject side = Scenes.Make("SideRack", stand.transform);
-        side.AddComponent<RackByAdds>().Set("type", ADDSTYPE.SIDE);
-        GameObject pedestal = Scenes.Make("Pedestal", stand.transform);
-        RackByTakable byTakable = pedestal.AddComponent<RackByTakable>();
-        Object.Instantiate(Scenes.Assets.Katana, pedestal.transform);
-        stand.AddComponent<BoxCollider>().isTrigger = true;
-        stand.AddComponent<UpgradeGrabber>();
+        GameObject stand = Find("UpgradeStand");
         GameObject laser = Object.Instantiate(Scenes.Assets.Upgrades[1], stand.transform.position, Quaternion.identity);
         Wait(0.1f);
-        Assert.Equal(side.transform, laser.transform.parent);
+        Transform side = stand.transform.Find("SIDERack");
+        Assert.Equal(side, laser.transform.parent);
         Assert.Equal(laser.GetComponent<Takable>(), side.GetComponent<RackByAdds>().EquippedWeapon);
-        Assert.Equal("Katana(Clone)", byTakable.EquippedWeapon.name);
+        Takable katana = Find("Pedestal").GetComponent<RackByTakable>().EquippedWeapon;
+        Assert.Equal("Katana(Clone)", katana.name);
+        Assert.True(Grab(Rig.Left, katana.transform));
+        Assert.Equal(Rig.Left.transform.Find("TakenPos"), katana.transform.parent);
 
         Transform head = Rig.Head.transform;
         head.localPosition = new Vector3(0.2f, 1.7f, 0.1f);
         head.localRotation = Quaternion.Euler(20, 30, 0);
-        GameObject turner = Scenes.Make("Turner");
-        turner.AddComponent<RackRotation>();
+        Transform turner = Find("WeaponDisplay").transform;
         Engine.Frame(Dt);
         Assert.Equal(new Vector3(0.2f, 0, 0.1f), Rig.RackSpace.transform.localPosition);
         Assert.True(Quaternion.Euler(0, 30, 0) == Rig.RackSpace.transform.localRotation);
+        float turned = turner.eulerAngles.y;
         Engine.Frame(Dt);
-        Assert.Equal(0.6f, turner.transform.eulerAngles.y, 3);
+        Assert.Equal(turned + 0.3f, turner.eulerAngles.y, 3);
     }
 
     [Fact]
@@ -502,7 +500,12 @@ public class MissionTests
         DamagedTriangle marker = Find<DamagedTriangle>();
         Assert.Equal(Find("Hexagon").transform, marker.transform.parent);
         Assert.Equal(shooter.transform, marker.FromShooter);
-        Assert.True(new Vector3(-1.8f, 0, 2) == marker.transform.localPosition);
+        // The player sees it on the shooter's side, and at the top for a shot from ahead.
+        Transform head = Rig.Head.transform;
+        Assert.Equal(1.8f, Vector3.Dot(marker.transform.position - head.position, head.right), 3);
+        shooter.transform.rotation = Quaternion.LookRotation(-Player.PlayerTransform.forward);
+        Engine.Frame(Dt);
+        Assert.Equal(1.25f, Vector3.Dot(marker.transform.position - head.position, head.up), 3);
         Wait(2.1f);
         Assert.Null(Find<DamagedTriangle>());
 
@@ -636,10 +639,9 @@ public class MissionTests
     [Fact]
     public void CinematicMovesThePlayerAlongItsPoints()
     {
-        Load("Monde1", 1);
-        Find<DeplacementPlayer>().lacementCinematique = true;
-        Engine.Frame(Dt);
-        Assert.Equal(Find("CinematicPoint0").transform.position, Rig.Root.transform.position);
+        Load("Monde1", 2);
+        Assert.Equal(Start(2), Find("CinematicPoint0").transform.position);
+        Assert.Equal(Start(2), Rig.Root.transform.position);
         Wait(1.5f);
         Assert.True(Find("Fondu").GetComponent<Image>().color.a > 0.3f);
         Assert.True(Run(() => Rig.Root.transform.position == Find("CinematicPoint1").transform.position, 1.5f));

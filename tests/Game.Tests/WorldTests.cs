@@ -163,27 +163,26 @@ public class WorldTests
     [Fact]
     public void RepairProbesRebuildsTheProbesFromAmbientAndLights()
     {
-        Load(null);
-        var probes = new LightProbes { positions = new[] { Vector3.zero, new Vector3(0, 0, 20) } };
-        var garbage = new SphericalHarmonicsL2[2];
-        garbage[0][0, 1] = 50;
-        probes.bakedProbes = garbage;
-        LightmapSettings.lightProbes = probes;
-        RepairProbes repair = Scenes.Make("Probes").AddComponent<RepairProbes>();
-        repair.m_Ambient = new Color(0.2f, 0.3f, 0.4f);
-        repair.m_Lights = new Light[0];
-        Engine.Frame(Dt);
-        SphericalHarmonicsL2 p = probes.bakedProbes[0];
-        Assert.Equal(new[] { 0.2f, 0.3f, 0.4f, 0f }, new[] { p[0, 0], p[1, 0], p[2, 0], p[0, 1] });
+        Load("Monde1", 1);
+        GameObject repair = Find("Probes");
+        LightProbes probes = LightmapSettings.lightProbes;
+        float lit = probes.bakedProbes[0][0, 0];
+        Light[] lights = repair.GetComponent<RepairProbes>().m_Lights;
 
-        Light lamp = Scenes.Make("Lamp", null, new Vector3(0, 1, 1)).AddComponent<Light>();
-        Light sun = Scenes.Make("Sun").AddComponent<Light>();
-        sun.type = LightType.Spot;
-        repair = Scenes.Make("Probes2").AddComponent<RepairProbes>();
-        repair.m_Lights = new[] { lamp, sun };
-        Engine.Frame(Dt);
+        // Without lights the probes hold the ambient colour alone: what they held is cleared.
+        repair.GetComponent<RepairProbes>().m_Lights = new Light[0];
+        repair.SendMessage("Start");
+        SphericalHarmonicsL2 p = probes.bakedProbes[0];
+        Assert.Equal(new[] { 0.2f, 0.2f, 0.25f, 0f }, new[] { p[0, 0], p[1, 0], p[2, 0], p[0, 1] });
+        Assert.True(lit > p[0, 0]);
+
+        // A spot light is skipped; a point light fades with the distance.
+        Find("Sun").GetComponent<Light>().type = LightType.Spot;
+        Find("Lamp").transform.position = probes.positions[0] + new Vector3(0, 0.5f, 0);
+        repair.GetComponent<RepairProbes>().m_Lights = lights;
+        repair.SendMessage("Start");
         SphericalHarmonicsL2 near = probes.bakedProbes[0], far = probes.bakedProbes[1];
-        Assert.True(near[0, 0] > 10 * far[0, 0] && far[0, 0] > 0);
+        Assert.True(near[0, 0] - 0.2f > 10 * (far[0, 0] - 0.2f) && far[0, 0] > 0.2f);
         Assert.True(near[0, 1] > 0);
     }
 
@@ -203,19 +202,18 @@ public class WorldTests
             float angle = Mathf.Acos(Vector3.Dot((head.to - head.from).normalized, (a - b).normalized)) * Mathf.Rad2Deg;
             Assert.Equal(15f, angle, 2);
         }
-        Assert.Equal(9, Gizmos.Lines.Count(l => l.color == new Color(255, 255, 0)));
-
-        GameObject track = Scenes.Make("Track");
-        var points = Enumerable.Range(0, 5).Select(i => Scenes.Make("P" + i, null, new Vector3(i, 0, 0))).ToArray();
-        WaypointTracks tracks = track.AddComponent<WaypointTracks>().Set("PointPath", points);
-        Assert.Equal(points[2], tracks.GetPoint(7));
-        Assert.Equal(points[4], tracks.GetPoint(4));
+        // The drone's patrol and the scene's track, each closed by an arrow in the same yellow.
+        Assert.Equal(21, Gizmos.Lines.Count(l => l.color == new Color(255, 255, 0)));
+        var points = Enumerable.Range(0, 4).Select(i => Find("Waypoint" + i)).ToArray();
+        WaypointTracks tracks = Find<WaypointTracks>();
+        Assert.Equal(points[3], tracks.GetPoint(7));
+        Assert.Equal(points[3], tracks.GetPoint(3));
         Assert.Null(Scenes.Make("Empty").AddComponent<WaypointTracks>().Set("PointPath", new GameObject[0]).GetPoint(0));
 
         GameObject heavy = UnityEngine.Object.Instantiate(Scenes.Assets.HeavyBot, Start + new Vector3(0, -0.8f, 20), Quaternion.identity);
         Wait(0.2f);
         Engine.DrawGizmos();
-        Assert.Contains(Gizmos.Lines, l => l.from == points[4].transform.position && l.to == points[0].transform.position);
+        Assert.Contains(Gizmos.Lines, l => l.from == points[3].transform.position && l.to == points[0].transform.position);
         Assert.Contains(Gizmos.Lines, l => l.from == points[1].transform.position && l.to == points[2].transform.position);
         Vector3 top = heavy.transform.Find("Top").position;
         Assert.Contains(Gizmos.Lines, l => l.from == top && Mathf.Abs(Vector3.Distance(l.from, l.to) - 5) < 1e-3f);
