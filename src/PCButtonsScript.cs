@@ -36,7 +36,6 @@ public class PCButtonsScript : MonoBehaviour
     private GameObject refCurrent;
     private GameObject refBack;
     private GameObject audioSource;
-    private AudioSource audio;
 
     private GameObject playButton;
     private GameObject pauseButton;
@@ -61,7 +60,6 @@ public class PCButtonsScript : MonoBehaviour
         refWeaponUpgrades = GameObject.Find("WeaponUpgrades");
         refWeaponStats = GameObject.Find("WeaponStats");
         audioSource = GameObject.Find("SoundManager");
-        audio = audioSource.GetComponent<AudioSource>();
         playButton = GameObject.Find("PlayButton");
         pauseButton = GameObject.Find("PauseButton");
         refLeftHand = GameObject.Find("LeftHandAnchor");

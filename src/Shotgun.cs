@@ -54,10 +54,10 @@ public class Shotgun : FireWeapons {
             // Every hit counts as a shot; a layer 12 hit also counts as missed.
             if (Physics.Raycast (_ray, out _hit, 5000f, (1 << 10) | (1 << 12), QueryTriggerInteraction.Ignore)) {
                 fx.Shoot (_ray, _hit, lineList[i]);
+                GlobalController.Shots++;
                 // The enemy is looked up on the hit's root, while drone and onCol are looked up on
                 // the hit object. An enemy takes priority over a drone, and damage is truncated to
                 // int.
-                GlobalController.Shots++;
                 StateMachineAI enemy = _hit.transform.root.GetComponent<StateMachineAI> ();
                 Vie_Drone drone = _hit.transform.GetComponent<Vie_Drone> ();
                 OnColliderEnnemi onCol = _hit.transform.GetComponent<OnColliderEnnemi> ();

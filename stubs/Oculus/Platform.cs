@@ -57,9 +57,7 @@ namespace Oculus.Platform
         {
             var request = new Request<Models.User>(next++);
             string id = Environment.GetEnvironmentVariable("OCULUS_ID"), name = Environment.GetEnvironmentVariable("OCULUS_NAME");
-            if (!Core.initialized)
-                request.Complete(new Message<Models.User> { Error = new Error() });
-            else if (!ulong.TryParse(id, out ulong userId) || string.IsNullOrEmpty(name))
+            if (!Core.initialized || !ulong.TryParse(id, out ulong userId) || string.IsNullOrEmpty(name))
                 request.Complete(new Message<Models.User> { Error = new Error() });
             else
                 request.Complete(new Message<Models.User> { Data = new Models.User { ID = userId, OculusID = name } });

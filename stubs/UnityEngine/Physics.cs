@@ -355,18 +355,22 @@ namespace UnityEngine
                 Bounds[] start = mine.Select(m => m.bounds).ToArray();
                 rb.transform.position = before + delta / steps;
                 for (int i = 0; i < mine.Length; i++)
+                {
+                    Collider m = mine[i];
+                    Bounds now = m.bounds;
                     foreach (Collider o in others)
                     {
-                        Collider m = mine[i];
-                        if (!m.bounds.Intersects(o.bounds)) continue;
+                        Bounds other = o.bounds;
+                        if (!now.Intersects(other)) continue;
                         // A collider already touched only stops a step that goes further into it.
-                        if (touching.Contains(o) && !Deeper(start[i], m.bounds, o.bounds)) continue;
+                        if (touching.Contains(o) && !Deeper(start[i], now, other)) continue;
                         rb.transform.position = before;
                         if (contacts.Add((m, o))) Touch(rb, m, o);
                         rb.velocity = Vector3.zero;
                         rb.angularVelocity = Vector3.zero;
                         return;
                     }
+                }
             }
             contacts.RemoveWhere(p => Array.IndexOf(mine, p.Item1) >= 0 && !p.Item1.bounds.Intersects(p.Item2.bounds));
         }
