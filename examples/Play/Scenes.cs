@@ -321,8 +321,8 @@ public static class Scenes
     {
         GameObject go = Make("Drone", null, default, Enemy);
         GameObject turret = Make("RotationShoot", go.transform);
-        Make("RShoot", turret.transform, new Vector3(0.2f, 0, 0.5f));
-        Make("LShoot", turret.transform, new Vector3(-0.2f, 0, 0.5f));
+        Make("RShoot", turret.transform, new Vector3(0.2f, 0, 1));
+        Make("LShoot", turret.transform, new Vector3(-0.2f, 0, 1));
         Add<SphereCollider>(go).radius = 0.4f;
         var body = Add<Rigidbody>(go);
         body.isKinematic = true;

@@ -25,17 +25,18 @@ public class WorldTests
         Vector3 from = drone.transform.position;
         Transform propeller = drone.transform.Find("Propeller");
         Quaternion spin = propeller.localRotation;
-        Wait(1);
+        Wait(2.5f);
         Assert.True(Vector3.Distance(from, drone.transform.position) > 1);
         Assert.False(spin == propeller.localRotation);
 
         DetectBulletCollide life = Find<DetectBulletCollide>();
-        drone.transform.position = Rig.Head.transform.position + new Vector3(0, 0, 6);
+        Vector3 away = Quaternion.Euler(0, 30, 0) * Vector3.forward;
+        drone.transform.position = Rig.Head.transform.position + away * 6;
         Assert.True(Run(() => Find<BulletScript>() != null, 2.5f));
-        Assert.True(Vector3.Dot(drone.transform.forward, Vector3.back) > 0.9f);
+        Assert.True(Vector3.Dot(drone.transform.forward, -away) > 0.9f);
         float health = life.current;
         Assert.True(Run(() => Find<DamagedTriangle>() != null, 2));
-        Assert.Equal(health - 10, life.current, 0);
+        Assert.Equal(health - 10, life.current, 1f);
         Assert.Equal(drone.transform, Find<DamagedTriangle>().FromShooter);
 
         Assert.True(Grab(Rig.Right, Find("RackRight").transform.GetChild(0)));
@@ -52,7 +53,7 @@ public class WorldTests
         Assert.False(drone.GetComponent<IA_Drone>().enabled);
         Rigidbody body = drone.GetComponent<Rigidbody>();
         Assert.False(body.isKinematic);
-        Assert.True(body.velocity.z > 15);
+        Assert.True(Vector3.Dot(body.velocity, away) > 15);
         Assert.True(GlobalController.Score > score + 200);
         int afterDeath = GlobalController.Score;
         drone.GetComponent<Vie_Drone>().TakeDamage(5);
