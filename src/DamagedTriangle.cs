@@ -42,7 +42,7 @@ public class DamagedTriangle : MonoBehaviour
             } else {
                 color.r += .08f;
             }
-            if (color.r < .4f) {
+            if (color.r < .6f) {
                 color.r = .6f;
                 lowering = false;
                 yield return new WaitForSeconds(.02f);

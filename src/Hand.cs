@@ -122,7 +122,7 @@ public class Hand : MonoBehaviour
             anim.SetBool("PoucePushed", true);
         }
 
-        else if (OVRInput.Get(OVRInput.RawTouch.X, OVRInput.Controller.Active))
+        else if (OVRInput.Get(OVRInput.RawTouch.B, OVRInput.Controller.Active))
         {
             anim.SetBool("PoucePushed", true);
         }

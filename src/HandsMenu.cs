@@ -70,9 +70,9 @@ public class HandsMenu : MonoBehaviour
             lastSelected = null;
         }
 
-        // 4128 is a layer mask, not a distance; the ray starts a quarter unit ahead, like the
-        // line's start.
-        if (Physics.Raycast(transform.position + transform.forward * 0.25f, transform.forward, out rt, 4128))
+        // 4128 is a layer mask (UI and Map), with no limit on the distance; the ray starts a quarter
+        // unit ahead, like the line's start.
+        if (Physics.Raycast(transform.position + transform.forward * 0.25f, transform.forward, out rt, Mathf.Infinity, 4128))
         {
             GetComponent<LineRenderer>().SetPosition(1, rt.point);
             

@@ -154,9 +154,6 @@ public class HandsWeapon : MonoBehaviour {
             TargettedWeapon = null;
         }
 
-        // OnTriggerStay refills this list every physics step, so it is cleared after each use.
-        takableCollider.Clear();
-
         // Finger colliders are active only with an empty hand. The whole-hand collider needs the
         // index, thumb and middle finger all pushed.
         if (EquippedWeapon == null)
@@ -253,6 +250,13 @@ public class HandsWeapon : MonoBehaviour {
 
     }
     
+    // OnTriggerStay refills this list every physics step, so it is cleared before each step and
+    // kept for the frames between two steps.
+    void FixedUpdate()
+    {
+        takableCollider.Clear();
+    }
+
     private void OnTriggerStay(Collider other)
     {
         // Only enabled trigger colliders count as grab zones.

@@ -132,11 +132,12 @@ public class LineRend : MonoBehaviour
             Target.gameObject.SetActive(true);
 
             // Releasing the touch confirms the aim. The teleport happens only if the last aim was
-            // valid, and the time scale is restored either way.
+            // valid; the time scale is restored and the aim sound can play again either way.
             if (!OVRInput.Get(OVRInput.Touch.SecondaryThumbstick, OVRInput.Controller.Active))
             {
                 if (canTeleported)
                     AlphaUp = true;
+                hasBeenPlayed = false;
 
                 LineRenderer.enabled = false;
                 Time.timeScale = 1.0f;

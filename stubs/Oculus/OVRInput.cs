@@ -21,7 +21,7 @@ public static class OVRInput
     public enum RawButton { LIndexTrigger = 0x10, RIndexTrigger = 0x100 }
 
     public enum RawAxis1D { LIndexTrigger, LHandTrigger, RIndexTrigger, RHandTrigger }
-    public enum RawTouch { A, X, LThumbRest, LThumbstick, RThumbRest, RThumbstick }
+    public enum RawTouch { A, B, LThumbRest, LThumbstick, RThumbRest, RThumbstick }
     public enum Touch { SecondaryThumbstick }
     public enum Axis2D { SecondaryThumbstick }
 
@@ -30,7 +30,7 @@ public static class OVRInput
     {
         public float IndexTrigger, HandTrigger;
         public bool ButtonOne;
-        public bool ButtonOneTouch, ThumbRestTouch, ThumbstickTouch;
+        public bool ButtonOneTouch, ButtonTwoTouch, ThumbRestTouch, ThumbstickTouch;
         public Vector2 Thumbstick;
         public Vector3 Velocity, AngularVelocity;
 
@@ -100,7 +100,7 @@ public static class OVRInput
         switch (t)
         {
             case RawTouch.A: return Has(c, 1) && now[1].ButtonOneTouch;
-            case RawTouch.X: return Has(c, 0) && now[0].ButtonOneTouch;
+            case RawTouch.B: return Has(c, 1) && now[1].ButtonTwoTouch;
             case RawTouch.LThumbRest: return Has(c, 0) && now[0].ThumbRestTouch;
             case RawTouch.LThumbstick: return Has(c, 0) && now[0].ThumbstickTouch;
             case RawTouch.RThumbRest: return Has(c, 1) && now[1].ThumbRestTouch;

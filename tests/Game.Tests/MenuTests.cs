@@ -330,6 +330,8 @@ public class MenuTests
         Assert.False(left.GetComponent<LineRenderer>().enabled);
         GameObject button = Find("MissionsButton");
         right.transform.rotation = Quaternion.LookRotation(button.transform.position - right.transform.position);
+        // An object on no menu layer in the way: the laser goes through it.
+        Scenes.Make("Lamp", null, Vector3.Lerp(right.transform.position, button.transform.position, 0.5f)).AddComponent<BoxCollider>().size = 0.2f * Vector3.one;
         Engine.Frame(Dt);
         Assert.Equal(button, EventSystem.current.currentSelectedGameObject);
         Assert.True(Vector3.Distance(button.transform.position, right.GetComponent<LineRenderer>().GetPosition(1)) < 0.05f);
