@@ -26,9 +26,9 @@ public class OnColliderEnnemi : MonoBehaviour {
         rigid = GetComponent<Rigidbody>();
         
         // After a light hit the part is pushed non-kinematic; when the recover timer fires it
-        // stays or returns non-kinematic.
+        // returns kinematic, so the animation drives it again.
         timer.OnEvent += delegate {
-            rigid.isKinematic = false;
+            rigid.isKinematic = true;
         };
         
         
@@ -85,6 +85,7 @@ public class OnColliderEnnemi : MonoBehaviour {
     {
         timer.SetMaxIterations(1);
         timer.SetMaxTime(RecoverTime);
+        timer.ResetTime();
         timer.SetEnabled(true);
     }
 }

@@ -161,6 +161,7 @@ public class RobotsWeapons : Takable {
     public override void Throw(Vector3 strenght)
     {
         transform.parent = null;
+        rootrigid.isKinematic = false;
         rootrigid.AddForce(strenght * 2, ForceMode.Impulse);
         Statetakable = TakableState.NotTaken;
         takenBy = OVRInput.Controller.None;

@@ -74,8 +74,8 @@ public class StateMove : State
             stateMachineAI.AIAgent.isStopped = false;
             DestinationTimer.Update();
         }
-        // Also triggers while the agent has no path, because remainingDistance is then small.
-        if (stateMachineAI.AIAgent.remainingDistance <= stateMachineAI.AIAgent.stoppingDistance + 1f) //Reached End of path
+        // Only within range: remainingDistance is also small while the agent has no path yet.
+        else if (stateMachineAI.AIAgent.remainingDistance <= stateMachineAI.AIAgent.stoppingDistance + 1f) //Reached End of path
         {
             var plrInView = stateMachineAI.IsNotObstructed(Player.PlayerTransform.root.gameObject);
             if (plrInView)

@@ -127,9 +127,9 @@ public class StateMoveHeavy : State
     }
 
     /// <summary>
-    /// Returns the final path corner. Partial or invalid paths retry from their last corner, with
-    /// at most 5 retries. An invalid path can have no corners, which makes corners.Length - 1 equal
-    /// -1.
+    /// Returns the final path corner. Partial paths retry from their last corner, with at most 5
+    /// retries. An invalid path has no corners: it returns the unit's own point on the navmesh, so
+    /// the next frame picks another roam point.
     /// </summary>
     public Vector3 UpdateDestination(Vector3 pos, int Iteration)
     {
@@ -147,7 +147,7 @@ public class StateMoveHeavy : State
         }
         if (path.status == NavMeshPathStatus.PathInvalid) // did not find a path
         {
-            return UpdateDestination(path.corners[path.corners.Length - 1], Iteration + 1); //recalculate and do some sort of recursion because partial paths fucking suck
+            return GetPosOnNavmesh(transform.position);
         }
         ActualPath = path;
         stateMachineAI.AIAgent.SetPath(ActualPath);

@@ -68,6 +68,7 @@ public class StateRay : State
         else
         {
             RayDurationTimer.Update();
+            HitPlayer.Update();
             // Over 3 s this sweeps 45 degrees down, ending 22.5 degrees below where it started.
             TopAngle -= (TotalRotation / RayDuration) * Time.deltaTime;
             DoRay();
@@ -103,10 +104,12 @@ public class StateRay : State
         else
         {
             Player player = hit.transform.root.GetComponent<Player>();
-            if (player)
+            if (player && CanHitPlayer)
             {
-                // Deals 25 damage on every frame the beam hits the player.
+                // Deals 25 damage, then none until HitPlayer has run 0.1 s again.
                 DetectBulletCollide.DamagePlayer(25);
+                CanHitPlayer = false;
+                HitPlayer.ResetTime();
             }
         }
         var cyl1 = InstBeam.transform.Find("Cyl1");

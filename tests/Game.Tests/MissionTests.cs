@@ -357,7 +357,8 @@ public class MissionTests
 
         Load("Monde1", 1);
         StateMachineAI chaser = Spawn(Scenes.Assets.Robot, Floor(1) + new Vector3(0, 0, 55));
-        Wait(2);
+        // Out of range, it does not stop to shoot before it has a path.
+        Assert.False(Run(() => Current(chaser) is StateShoot, 2));
         Assert.True(chaser.transform.position.z < Start(1).z + 50);
 
         // Off the navmesh, with the player out of range and out of sight, a robot waits.
@@ -408,6 +409,12 @@ public class MissionTests
         Assert.Equal(80f, bullet.velocity.magnitude, 1);
         Assert.True(Vector3.Dot(bullet.velocity.normalized, (Rig.Body.transform.position - bullet.transform.position).normalized) > 0.9f);
         Assert.IsType<StateMoveHeavy>(Current(heavy));
+
+        // Lifted off the navmesh it finds no path to its roam point; set down, it roams again.
+        Load("Monde1", 3);
+        StateMachineAI lifted = Spawn(Scenes.Assets.HeavyBot, Floor(3) + new Vector3(0, 1.4f, 30));
+        lifted.transform.position = Floor(3) + new Vector3(0, 0, 30);
+        Assert.True(Run(() => lifted.transform.position != Floor(3) + new Vector3(0, 0, 30), 10));
     }
 
     [Fact]
@@ -425,6 +432,9 @@ public class MissionTests
         var drops = healths.Zip(healths.Skip(1), (a, b) => a - b).Where(d => d > 1).ToArray();
         Assert.NotEmpty(drops);
         Assert.All(drops, d => Assert.Equal(25f, d, 0));
+        // At most one burn each 0.1 s, whatever the frame rate.
+        int[] burns = Enumerable.Range(1, healths.Count - 1).Where(i => healths[i - 1] - healths[i] > 1).ToArray();
+        Assert.All(burns.Zip(burns.Skip(1), (a, b) => b - a), gap => Assert.True(gap >= 0.1f / Dt - 0.5f));
     }
 
     [Fact]
@@ -476,6 +486,24 @@ public class MissionTests
         Assert.True(heavy.GetComponent<HeavyBots>().enabled);
         GameObject heavyBody = heavy.gameObject;
         Assert.True(Run(() => !heavyBody, 6));
+
+        // A light hit pushes a part loose; it is kinematic again, for its animation, after RecoverTime.
+        StateMachineAI hit = Spawn(Scenes.Assets.Robot, Floor(1) + new Vector3(-5, 0, 10));
+        Rigidbody torsoBody = hit.transform.Find("Torso").GetComponent<Rigidbody>();
+        torsoBody.GetComponent<OnColliderEnnemi>().Hit(torsoBody.transform.position, Vector3.forward, 10);
+        Assert.False(torsoBody.isKinematic);
+        Wait(1.5f);
+        Assert.False(torsoBody.isKinematic);
+        Assert.True(Run(() => torsoBody.isKinematic, 1));
+
+        // Killed while held up, then thrown with a push alone: it falls.
+        StateMachineAI held = Spawn(Scenes.Assets.Robot, Floor(1) + new Vector3(5, 1, 3));
+        Transform heldRoot = held.transform;
+        RobotsWeapons ragdoll = held.GetComponent<RobotsWeapons>();
+        ragdoll.Loot(Rig.Left.transform.Find("TakenPos").gameObject, OVRInput.Controller.LTouch);
+        held.TakeDamage(10);
+        ragdoll.Throw(Vector3.forward);
+        Assert.True(Run(() => heldRoot.position.y < Floor(1).y + 0.5f, 2));
     }
 
     [Fact]
