@@ -103,7 +103,7 @@ public class PhysicsWeapon : Weapons {
                     if ((gameObject.transform.localPosition == -size && gameObject.transform.localRotation == Quaternion.Euler(takePos.localRotation.eulerAngles)) || Vector3.Distance(gameObject.transform.localPosition, -size)<0.005f )
                     {
                         gameObject.transform.localPosition = -size;
-                        gameObject.transform.localRotation = gameObject.transform.localRotation;
+                        gameObject.transform.localRotation = Quaternion.Euler(takePos.localRotation.eulerAngles);
                         takablestate = TakableState.Taked;
                     }
                     break;

@@ -4,6 +4,8 @@ public class ReddotSight : MonoBehaviour {
 	[SerializeField]
 	GameObject ShaderObject;
 	Material ShaderMaterial;
+	// Kept until the next render, so the lens never samples a texture given back to the pool.
+	RenderTexture temp;
 
 
 	/// <summary>
@@ -19,10 +21,18 @@ public class ReddotSight : MonoBehaviour {
 	/// Post processing time
 	void OnRenderImage (RenderTexture source, RenderTexture destination) {
 		GetMaterial ();
+		if (temp != null)
+			RenderTexture.ReleaseTemporary (temp);
 		// The source is copied into a fixed 2000 by 2000 texture whatever the screen size is.
-		RenderTexture temp = RenderTexture.GetTemporary (2000, 2000);
+		temp = RenderTexture.GetTemporary (2000, 2000);
 		Graphics.Blit (source, temp);
 		ShaderMaterial.SetTexture("_MainTex", temp);
-		RenderTexture.ReleaseTemporary (temp);
+		// The camera's image goes on unchanged.
+		Graphics.Blit (source, destination);
+	}
+
+	void OnDestroy () {
+		if (temp != null)
+			RenderTexture.ReleaseTemporary (temp);
 	}
 }

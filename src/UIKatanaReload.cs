@@ -8,7 +8,7 @@ public class UIKatanaReload : MonoBehaviour
 {
     public float reloadTime;
     float reloadTimePercent;
-    readonly float maxReloadTime = 10.0f;
+    float maxReloadTime = 10.0f;
 
     Animator animChild0;
 
@@ -35,6 +35,7 @@ public class UIKatanaReload : MonoBehaviour
         disappearColor.a = 0.0f;
         animChild0 = transform.GetChild(0).GetComponent<Animator>();
         katanaPlayerRack = KatanaRack.GetComponent<PlayerRacks>();
+        maxReloadTime = katanaPlayerRack.maxTimeReload;
     }
 
     // Update is called once per frame
@@ -46,11 +47,11 @@ public class UIKatanaReload : MonoBehaviour
 
     private void updateTimer()
     {
-        // Si le temps de recharge du katana est compris entre X et X + 10
+        // Si le temps de recharge du katana est compris entre 0 et celui du rack
         // On set le compte à rebours pour avoir un effet "visuel" et l'informer que le katana se recharge
         // mais c'est en réalité le compteur "TimeReload" de la classe "PlayerRacks".
         // (reloadTime sert juste à informer le temps restant)
-        if (katanaPlayerRack.TimeReload > 0.0f && katanaPlayerRack.TimeReload < 10.0f)
+        if (katanaPlayerRack.TimeReload > 0.0f && katanaPlayerRack.TimeReload < maxReloadTime)
         {
             reloadTime = maxReloadTime - katanaPlayerRack.TimeReload;
         }

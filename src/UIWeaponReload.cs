@@ -11,7 +11,7 @@ public class UIWeaponReload : MonoBehaviour
     float maxReloadTime = 10;
     public float reloadTime;
     float reloadTimePercent;
-    bool isReloaded;
+    bool isReloaded = true;
 
     [SerializeField]
     public GameObject Rack;
@@ -99,12 +99,12 @@ public class UIWeaponReload : MonoBehaviour
 
     void UpdateTimer()
     {
-        // Only values strictly between 0 and 10 refresh reloadTime; outside that range the last
-        // value is kept. Example: TimeReload 4 gives reloadTime 6, and with maxReloadTime 10 that
-        // is 0.6.
-        if (playerRack.TimeReload > 0 && playerRack.TimeReload < 10f)
+        // Only values strictly between 0 and maxReloadTime refresh reloadTime; outside that range
+        // the last value is kept. Example: TimeReload 4 gives reloadTime 6, and with maxReloadTime
+        // 10 that is 0.6.
+        if (playerRack.TimeReload > 0 && playerRack.TimeReload < maxReloadTime)
         {
-            reloadTime = 10f - playerRack.TimeReload ;
+            reloadTime = maxReloadTime - playerRack.TimeReload ;
         }
 
         // A maxReloadTime of zero makes this divide by zero.

@@ -96,10 +96,12 @@ public class MissionTests
         Assert.Equal("SMG_MAG(Clone)", smg.transform.Find("UpgradePos/MAGS").GetChild(0).name);
         Assert.Equal("Pistol_GUN(Clone)", Find("RackRight").transform.GetChild(0).name);
         Assert.Equal("Katana(Clone)", Find("RackKatana").transform.GetChild(0).name);
+        // No reload yet: the bar stays hidden.
+        Image fill = Find("WeaponReloadLeft").transform.GetChild(3).GetComponent<Image>();
+        Assert.False(fill.gameObject.activeSelf);
 
         Assert.True(Grab(Rig.Left, smg.transform));
         Wait(5);
-        Image fill = Find("WeaponReloadLeft").transform.GetChild(3).GetComponent<Image>();
         Assert.InRange(fill.fillAmount, 0.45f, 0.55f);
         Assert.Equal(0, left.childCount);
         Assert.True(Run(() => left.childCount == 1, 5.5f));
@@ -109,6 +111,17 @@ public class MissionTests
         Wait(7);
         Assert.True(Find("KatanaReload").transform.Find("Fill").gameObject.activeSelf);
         Assert.InRange(Find("KatanaReload").transform.Find("Fill").GetComponent<Image>().fillAmount, 0.65f, 0.75f);
+
+        // A rack that reloads in 6 s: its bar is half full after 3 s.
+        Transform right = Find("RackRight").transform;
+        right.GetComponent<PlayerRacks>().Set("ReloadTime", 6f);
+        GameObject ui = Find("WeaponReloadRight");
+        Image sixFill = Object.Instantiate(ui, ui.transform.parent).transform.GetChild(1).GetComponent<Image>();
+        OVRInput.LeftHand.HandTrigger = 0;
+        Wait(0.1f);
+        Assert.True(Grab(Rig.Left, right.GetChild(0)));
+        Wait(3);
+        Assert.InRange(sixFill.fillAmount, 0.45f, 0.55f);
     }
 
     [Fact]

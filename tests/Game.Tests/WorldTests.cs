@@ -159,6 +159,11 @@ public class WorldTests
         var view = (RenderTexture)sight.transform.Find("Scope/Lens").GetComponent<Renderer>().material.GetTexture("_MainTex");
         Assert.Equal(2000, view.width);
         Assert.Equal(1280, view.blitSource.width);
+        // The camera's own image goes on through the effect.
+        Camera scope = sight.transform.Find("Scope").GetComponent<Camera>();
+        scope.targetTexture = RenderTexture.GetTemporary(1280, 720);
+        Engine.Frame(Dt);
+        Assert.Equal(1280, scope.targetTexture.blitSource.width);
     }
 
     [Fact]
