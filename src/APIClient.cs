@@ -113,7 +113,7 @@ public class APIClient : MonoBehaviour
         Action<List<APIScore>> onCompletion, 
         Action<APIError> onError = null)
     {
-        if (missionIndex-1 < 0 || missionIndex - 1 >= Missions.Count)
+        if (Missions == null || missionIndex-1 < 0 || missionIndex - 1 >= Missions.Count)
         {
             if (onError != null)
             {
@@ -250,7 +250,7 @@ public class APIClient : MonoBehaviour
         Action<List<APIScore>, int> onCompletion, 
         Action<APIError> onError = null)
     {
-        if (missionIndex-1 < 0 || missionIndex - 1 >= Missions.Count)
+        if (Missions == null || missionIndex-1 < 0 || missionIndex - 1 >= Missions.Count)
         {
             if (onError != null)
             {

@@ -77,7 +77,7 @@ public static class SaveLoadClass
     {
         BinaryFormatter bf = new BinaryFormatter();
         // File.Create overwrites any earlier save, so it holds only the latest state.
-        FileStream file = File.Create(Application.persistentDataPath + "/saveStatistics.hbep");
+        using FileStream file = File.Create(Application.persistentDataPath + "/saveStatistics.hbep");
         bf.Serialize(file, StatisticsManager.GetStats);
         file.Close();
     }
@@ -118,7 +118,7 @@ public static class SaveLoadClass
 	public static void SaveSettings ()
     {
         BinaryFormatter bf = new BinaryFormatter();
-        FileStream file = File.Create(Application.persistentDataPath + "/saveSettings.hbep");
+        using FileStream file = File.Create(Application.persistentDataPath + "/saveSettings.hbep");
         bf.Serialize(file, SettingsManager.GetSettings);
         file.Close();
     }
@@ -156,7 +156,7 @@ public static class SaveLoadClass
     public static void SaveObjectives ()
     {
         BinaryFormatter bf = new BinaryFormatter();
-        FileStream file = File.Create(Application.persistentDataPath + "/saveObjectives.hbep");
+        using FileStream file = File.Create(Application.persistentDataPath + "/saveObjectives.hbep");
         bf.Serialize(file, ObjectivesManager.GetTabObjectives);
         file.Close();
     }
@@ -189,7 +189,7 @@ public static class SaveLoadClass
 	public static void SaveWeapons ()
 	{
 		BinaryFormatter bf = new BinaryFormatter ();
-		FileStream file = File.Create (Application.persistentDataPath + "/saveWeapons.hbep");
+		using FileStream file = File.Create (Application.persistentDataPath + "/saveWeapons.hbep");
 		bf.Serialize (file, WeaponsManager.GetWeaponsOnBelt);
 		file.Close ();
 	}

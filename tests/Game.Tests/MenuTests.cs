@@ -107,6 +107,13 @@ public class MenuTests
         APIError range = null;
         APIClient.PostScore(2, 10, (s, r) => Assert.Fail("answered"), e => range = e);
         Assert.Equal("Mission index out of range", range.message);
+        // Before the mission list has come, or when it could not be had, both calls fail the same way.
+        MissionList.Fetched = null;
+        APIError early = null, earlyPost = null;
+        APIClient.GetScoresForMission(1, s => Assert.Fail("answered"), e => early = e);
+        APIClient.PostScore(1, 10, (s, r) => Assert.Fail("answered"), e => earlyPost = e);
+        Assert.Equal("Mission index out of range", early.message);
+        Assert.Equal("Mission index out of range", earlyPost.message);
     }
 
     [Fact]
