@@ -33,7 +33,7 @@ public class EndGameController : MonoBehaviour
         if (GlobalController.Shots == 0)
             SetAccuracy(1);
         else
-            SetAccuracy(((float)GlobalController.Shots - (float)GlobalController.MissedShots) / GlobalController.Shots);
+            SetAccuracy(((float)GlobalController.Shots - GlobalController.MissedShots) / GlobalController.Shots);
         SetBaseScore(GlobalController.Score);
 
         // Invoke calls SendScore by name, so renaming the method breaks this call.

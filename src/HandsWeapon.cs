@@ -242,8 +242,8 @@ public class HandsWeapon : MonoBehaviour {
             angleroot *= -1;
             angleroot.x = 0;
             angleroot.z = 0;
-            equippedWeapon.Throw(   (Vector3)(Matrix4x4.Rotate(Quaternion.Euler(angleroot)) * transform.localToWorldMatrix * OVRInput.GetLocalControllerVelocity(controller))  ,
-                                    (Vector3)(Matrix4x4.Rotate(Quaternion.Euler(angletorque)) * transform.localToWorldMatrix * OVRInput.GetLocalControllerAngularVelocity(controller)));
+            equippedWeapon.Throw(   Matrix4x4.Rotate(Quaternion.Euler(angleroot)) * transform.localToWorldMatrix * OVRInput.GetLocalControllerVelocity(controller)  ,
+                                    Matrix4x4.Rotate(Quaternion.Euler(angletorque)) * transform.localToWorldMatrix * OVRInput.GetLocalControllerAngularVelocity(controller));
             equippedWeapon = null;
             TargettedWeapon = null;
         }

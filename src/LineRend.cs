@@ -208,7 +208,7 @@ public class LineRend : MonoBehaviour
             Vector3 controlePoint = (endPosition - targetPosition) / 2;
             controlePoint += targetPosition + Vector3.up * curveHeight;
             
-            var t = (float)(i) / 20.0f;
+            var t = i / 20.0f;
             positions[i] = (1.0f - t) * (1.0f - t) * targetPosition + 2.0f * t * (1.0f - t) * controlePoint + t * t * endPosition;
         }
         for (int i = 0; i < 21; ++i)
@@ -267,7 +267,7 @@ public class LineRend : MonoBehaviour
 
             // Samples 21 points, with t going from 0 to 1 in steps of 0.05. The LineRenderer needs
             // room for 21 positions.
-            var t = (float)(i) / 20.0f;
+            var t = i / 20.0f;
             positions[i] = (1.0f - t) * (1.0f - t) * targetPosition + 2.0f * t * (1.0f - t) * controlePoint + t * t * endPosition;
         }
         for (int i = 0; i < 21; ++i)

@@ -35,7 +35,7 @@ public class UIWeaponReload : MonoBehaviour
         tabImagesWeapons = new Image[tabWeapons.Length];
         for(int i=0;i<tabWeapons.Length;i++)
         {
-            tabImagesWeapons[i] = (Image)tabWeapons[i].GetComponent<Image>();
+            tabImagesWeapons[i] = tabWeapons[i].GetComponent<Image>();
         }
 
         // One slot larger than the child count; only the first childCount slots are filled, and

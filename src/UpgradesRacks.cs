@@ -20,7 +20,7 @@ public class UpgradesRacks : MonoBehaviour {
             // The prefab's WeaponsUpgrades is read before upgrade is replaced by the instance. The
             // instance then copies the prefab's take pose.
             WeaponsUpgrades upgrades = upgrade.GetComponent<WeaponsUpgrades> ();
-            upgrade = (GameObject) Instantiate (upgrade, transform.position, Quaternion.identity, transform);
+            upgrade = Instantiate (upgrade, transform.position, Quaternion.identity, transform);
             upgrade.transform.localRotation = upgrades.TakenPos.localRotation;
             upgrade.transform.localPosition = upgrades.TakenPos.localPosition;
             upgrade.layer = LayerMask.NameToLayer("Default");
