@@ -65,8 +65,7 @@ public class HandsMenu : MonoBehaviour
         // it.
         if (lastSelected)
         {
-            GameObject tempO = GameObject.Find("EventSystem");
-            tempO.GetComponent<EventSystem>().SetSelectedGameObject(null);
+            GameObject.Find("EventSystem").GetComponent<EventSystem>().SetSelectedGameObject(null);
             lastSelected = null;
         }
 

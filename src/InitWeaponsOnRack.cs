@@ -42,9 +42,7 @@ public class InitWeaponsOnRack : MonoBehaviour {
                            
                     }break;
                 case ADDSTYPE.SIDE:
-                    ADDS temp0 = WeaponsManager.GetWeaponsOnBelt.LeftWeapon.GetAdds();
-
-                    switch (temp0.GetObject())
+                    switch (WeaponsManager.GetWeaponsOnBelt.LeftWeapon.GetAdds().GetObject())
                     {
                         case ADDSOBJECT.LASER:
                             return ADDS[1];
@@ -53,9 +51,7 @@ public class InitWeaponsOnRack : MonoBehaviour {
 
                     break;
                 case ADDSTYPE.CANNONEND:
-                    ADDS temp1 = WeaponsManager.GetWeaponsOnBelt.LeftWeapon.GetAdds();
-
-                    switch (temp1.GetObject())
+                    switch (WeaponsManager.GetWeaponsOnBelt.LeftWeapon.GetAdds().GetObject())
                     {
                         case ADDSOBJECT.SILENCOR1:
                             return ADDS[7];
@@ -104,9 +100,7 @@ public class InitWeaponsOnRack : MonoBehaviour {
                         
                 }break;
             case ADDSTYPE.SIDE:
-                ADDS temp0 = WeaponsManager.GetWeaponsOnBelt.RightWeapon.GetAdds();
-
-                switch (temp0.GetObject())
+                switch (WeaponsManager.GetWeaponsOnBelt.RightWeapon.GetAdds().GetObject())
                 {
                     case ADDSOBJECT.LASER:
                         return ADDS[1];
@@ -115,9 +109,7 @@ public class InitWeaponsOnRack : MonoBehaviour {
 
                 break;
             case ADDSTYPE.CANNONEND:
-                ADDS temp1 = WeaponsManager.GetWeaponsOnBelt.RightWeapon.GetAdds();
-
-                switch (temp1.GetObject())
+                switch (WeaponsManager.GetWeaponsOnBelt.RightWeapon.GetAdds().GetObject())
                 {
                     case ADDSOBJECT.SILENCOR1:
                         return ADDS[7];

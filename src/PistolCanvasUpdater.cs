@@ -22,10 +22,7 @@ public class PistolCanvasUpdater : MonoBehaviour {
         }
         else
         {
-            Color newColor = new Color();
-            newColor = Color.Lerp(Color.yellow, Color.white, refWeapon.CurrentLoad / refWeapon.MaxLoad);
-
-            BallesRestante.color = newColor;
+            BallesRestante.color = Color.Lerp(Color.yellow, Color.white, refWeapon.CurrentLoad / refWeapon.MaxLoad);
         }
 
         // The text is reassigned only when it changes, which avoids a UI rebuild every frame.
