@@ -38,7 +38,7 @@ public class IngameController : MonoBehaviour
     void Update()
     {
 
-        if (MissionsManager.activeMission == 1)
+        if (MissionsManager.activeMission == (int)Missions.TUTORIAL)
         {
             if (timer >= 0)
             {

@@ -20,7 +20,7 @@ public class ObjectivesManager : MonoBehaviour
             // Awake get null entries.
             if (tabObjectives == null)
             {
-                tabObjectives = new List<Objectives>[3];
+                tabObjectives = new List<Objectives>[MissionsManager.NBMISSIONS];
             }
             return tabObjectives;
         }
@@ -36,8 +36,8 @@ public class ObjectivesManager : MonoBehaviour
         // after the if/else always writes the current state back.
         if(!File.Exists(Application.persistentDataPath+ "/saveObjectives.hbep"))
         {
-            tabObjectives = new List<Objectives>[3];
-            for (int i = 0; i<3; i++)
+            tabObjectives = new List<Objectives>[MissionsManager.NBMISSIONS];
+            for (int i = 0; i<MissionsManager.NBMISSIONS; i++)
             {
                 tabObjectives[i] = new List<Objectives>();
             }
