@@ -76,7 +76,7 @@ public class IA_Drone : MonoBehaviour
     {
         targetChemin.Set(go.transform.position.x, go.transform.position.y, go.transform.position.z);
         RotateTowards(targetChemin);
-        RotateTowards2(targetChemin);
+        RotateCannonTowards(targetChemin);
     }
 
     void MoovDrone()
@@ -124,7 +124,7 @@ public class IA_Drone : MonoBehaviour
         transform.rotation = Quaternion.Slerp(transform.rotation, rotation, Mathf.Clamp(Time.deltaTime * 5, 0, 1));
     }
 
-    void RotateTowards2(Vector3 target) //Rotation du canon du drone
+    void RotateCannonTowards(Vector3 target) //Rotation du canon du drone
     {
         Vector3 direction = target - RotationShoot.position;
         direction = direction.normalized;

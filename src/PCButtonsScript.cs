@@ -20,7 +20,7 @@ public class PCButtonsScript : MonoBehaviour
     private GameObject refLeftHand;
     private GameObject refRightHand;
 
-    private HandsWeapon tempWeap;
+    private HandsWeapon activeHand;
     private WeaponsUpgrades tempUpgrade;
 
     private GameObject refTranslator;
@@ -259,16 +259,16 @@ public class PCButtonsScript : MonoBehaviour
         yield return new WaitUntil(() => (refRightHand.GetComponent<HandsWeapon>().EquippedWeapon != null ||
             refLeftHand.GetComponent<HandsWeapon>().EquippedWeapon != null));
 
-        tempWeap = null;
+        activeHand = null;
         if (refRightHand.GetComponent<HandsWeapon>().EquippedWeapon)
         {
             refWeaponStats.GetComponentInChildren<ShowWeaponInfos>().SetterActiveHand=refRightHand.GetComponent<HandsWeapon>();
-            tempWeap = refRightHand.GetComponent<HandsWeapon>();
+            activeHand = refRightHand.GetComponent<HandsWeapon>();
         }
         else if (refLeftHand.GetComponent<HandsWeapon>().EquippedWeapon)
         {
             refWeaponStats.GetComponentInChildren<ShowWeaponInfos>().SetterActiveHand = refLeftHand.GetComponent<HandsWeapon>();
-            tempWeap = refLeftHand.GetComponent<HandsWeapon>();
+            activeHand = refLeftHand.GetComponent<HandsWeapon>();
         }
 
         // The name checks are ordered. "shot" must come before "gun" because a shotgun name also
@@ -276,42 +276,42 @@ public class PCButtonsScript : MonoBehaviour
         // none of them leaves the belt weapon unchanged.
         if (rightGonnaUpdate)
         {
-            if (tempWeap.EquippedWeapon.name.ToLower().Contains("shot"))
+            if (activeHand.EquippedWeapon.name.ToLower().Contains("shot"))
             {
                 
                 WeaponsManager.GetWeaponsOnBelt.RightWeapon.SetWeapon(WeaponsType.SHOTGUN);
             }
-            else if (tempWeap.EquippedWeapon.name.ToLower().Contains("gun"))
+            else if (activeHand.EquippedWeapon.name.ToLower().Contains("gun"))
             {
                 WeaponsManager.GetWeaponsOnBelt.RightWeapon.SetWeapon(WeaponsType.GUN);
                 
             }
-            else if (tempWeap.EquippedWeapon.name.ToLower().Contains("smg"))
+            else if (activeHand.EquippedWeapon.name.ToLower().Contains("smg"))
             {
                 WeaponsManager.GetWeaponsOnBelt.RightWeapon.SetWeapon(WeaponsType.SMG);
             }
-            else if (tempWeap.EquippedWeapon.name.ToLower().Contains("ar"))
+            else if (activeHand.EquippedWeapon.name.ToLower().Contains("ar"))
             {
                 WeaponsManager.GetWeaponsOnBelt.RightWeapon.SetWeapon(WeaponsType.AR);
             }
         }
         else if (leftGonnaUpdate)
         {
-            if (tempWeap.EquippedWeapon.name.ToLower().Contains("shot"))
+            if (activeHand.EquippedWeapon.name.ToLower().Contains("shot"))
             {
                 WeaponsManager.GetWeaponsOnBelt.LeftWeapon.SetWeapon(WeaponsType.SHOTGUN);
 
             }
-            else if (tempWeap.EquippedWeapon.name.ToLower().Contains("gun"))
+            else if (activeHand.EquippedWeapon.name.ToLower().Contains("gun"))
             {
                 WeaponsManager.GetWeaponsOnBelt.LeftWeapon.SetWeapon(WeaponsType.GUN);
                 
             }
-            else if (tempWeap.EquippedWeapon.name.ToLower().Contains("smg"))
+            else if (activeHand.EquippedWeapon.name.ToLower().Contains("smg"))
             {
                 WeaponsManager.GetWeaponsOnBelt.LeftWeapon.SetWeapon(WeaponsType.SMG);
             }
-            else if (tempWeap.EquippedWeapon.name.ToLower().Contains("ar"))
+            else if (activeHand.EquippedWeapon.name.ToLower().Contains("ar"))
             {
                 WeaponsManager.GetWeaponsOnBelt.LeftWeapon.SetWeapon(WeaponsType.AR);
             }
@@ -321,12 +321,12 @@ public class PCButtonsScript : MonoBehaviour
         // runs, so it reads the held weapon.
         refWeaponStats.SetActive(true);
         refWeaponStats.transform.GetChild(2).GetComponent<ShowWeaponInfos>().LoadWeaponInfos();
-        refWeaponUpgrades.GetComponent<AddGotChosen>().RefWeapon = tempWeap.EquippedWeapon as FireWeapons;
+        refWeaponUpgrades.GetComponent<AddGotChosen>().RefWeapon = activeHand.EquippedWeapon as FireWeapons;
         refWeaponStats.SetActive(true);
         refWeaponUpgrades.SetActive(true);
 
         // The held weapon is kept so ValidateWeapon can destroy it once the choice is saved.
-        destroyWeap = tempWeap.EquippedWeapon.gameObject;
+        destroyWeap = activeHand.EquippedWeapon.gameObject;
     }
 
     public void StartChooseADD()

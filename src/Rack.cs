@@ -13,12 +13,12 @@ public class Rack : MonoBehaviour {
     private Transform rack; // emplacement de la main
     private Weapons targettedWeapon;
 
-    #region Warperture
+    #region Properties
     public Weapons EquippedWeapon
     {
         get
         {
-            return targettedWeapon; ;
+            return targettedWeapon;
         }
     }
     #endregion

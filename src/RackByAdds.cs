@@ -19,7 +19,7 @@ public class RackByAdds : MonoBehaviour {
 
     Quaternion objectRotation;
 
-    #region Warperture
+    #region Properties
     public ADDSTYPE Type
     {
         get
@@ -31,7 +31,7 @@ public class RackByAdds : MonoBehaviour {
     {
         get
         {
-            return targettedObject; ;
+            return targettedObject;
         }
     }
     #endregion

@@ -16,12 +16,12 @@ public class RackByTakable : MonoBehaviour {
 
     Quaternion objectRotation;
 
-    #region Warperture
+    #region Properties
     public Takable EquippedWeapon
     {
         get
         {
-            return targettedObject; ;
+            return targettedObject;
         }
     }
     #endregion

@@ -76,18 +76,17 @@ public class ShowWeaponInfos : MonoBehaviour {
                 DisableAllIcons();
                 Icons[3].SetActive(true);
             }
-            FireWeapons tmp;
-            tmp = activeHand.EquippedWeapon.GetComponent<FireWeapons>();
+            FireWeapons weapon = activeHand.EquippedWeapon.GetComponent<FireWeapons>();
             // The shot-type text is only rewritten for the two modes below; any other mode keeps
             // the previous text.
-            FireRate.text = "FIRERATE : " + tmp.FireRate;
+            FireRate.text = "FIRERATE : " + weapon.FireRate;
 
-            if (tmp.ShootingMode == FireWeapons.ShootingType.Autofire)
+            if (weapon.ShootingMode == FireWeapons.ShootingType.Autofire)
                 ShotType.text = "SHOT TYPE : Auto";
-            else if (tmp.ShootingMode == FireWeapons.ShootingType.TriggerOneByOne)
+            else if (weapon.ShootingMode == FireWeapons.ShootingType.TriggerOneByOne)
                 ShotType.text = "SHOT TYPE : Single";
 
-            Magazine.text = "MAGAZINE : " + tmp.MaxLoad;
+            Magazine.text = "MAGAZINE : " + weapon.MaxLoad;
 
         }
     }

@@ -116,10 +116,10 @@ public class StateShootHeavy : State
         // that persists.
         TopSection.transform.rotation = Quaternion.AngleAxis(-90, Vector3.forward) * Quaternion.AngleAxis(90 - TopAngle, Vector3.right);
 
-        Vector3 height = Target - TopSection.transform.position;
+        Vector3 toTarget = Target - TopSection.transform.position;
         // Flattened to the horizontal plane so only yaw is tracked.
-        height.y = 0;
-        height.Normalize();
+        toTarget.y = 0;
+        toTarget.Normalize();
 
         //Calculate angle rotate difference
         float angle = -12.5f; //aim offset
@@ -128,11 +128,11 @@ public class StateShootHeavy : State
 
         // Acos returns NaN when the dot drifts just outside [-1, 1], so NaN is treated as already
         // aligned.
-        float toIdentity = Mathf.Clamp((Mathf.Acos(Vector3.Dot(height, currentTopUp)) * Mathf.Rad2Deg), 0, 360);
+        float toIdentity = Mathf.Clamp((Mathf.Acos(Vector3.Dot(toTarget, currentTopUp)) * Mathf.Rad2Deg), 0, 360);
         if (float.IsNaN(toIdentity))
             toIdentity = 0;
 
-        float offFace = Vector3.Dot(height, currentTopFwd);
+        float offFace = Vector3.Dot(toTarget, currentTopFwd);
 
         float RotSpeed = 45.0f;
         float RotAmount = RotSpeed * Time.deltaTime;
