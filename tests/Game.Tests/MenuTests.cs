@@ -1,4 +1,4 @@
-// Jobs 1 to 10: the menu, the accounts and the score server, the saves.
+// The menu, the accounts and the score server, the saves.
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;

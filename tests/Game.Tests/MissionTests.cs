@@ -1,4 +1,4 @@
-// Jobs 11 to 23: a mission, its weapons, robots, health and checkpoints.
+// A mission: its weapons, robots, health and checkpoints.
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;

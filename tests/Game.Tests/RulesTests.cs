@@ -1,4 +1,4 @@
-// The rules and branches that the jobs rest on.
+// The rules and branches that the game rests on.
 using System.Linq;
 using System.Collections.Generic;
 using System.Reflection;

@@ -1,4 +1,4 @@
-// Jobs 24 to 31: drones, combo and score, HUD, end-level buttons, effects, gizmos, small triggers
+// Drones, combo and score, HUD, end-level buttons, effects, gizmos, small triggers
 // and the public data calls.
 using System;
 using System.IO;
